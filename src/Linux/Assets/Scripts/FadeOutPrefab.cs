@@ -1,0 +1,33 @@
+using UnityEngine;
+
+[System.Serializable]
+public class FadeOutPrefab : MonoBehaviour {
+	public float startFade = 3.0f;
+	public float endFade = 4.0f;
+	
+	private float startTime = 0;
+	
+	public void Start() {
+		startTime = Time.time;
+	}
+	
+	public void Update () {
+		float delta = Time.time - startTime;
+		
+		if (delta > startFade) {
+			if (delta > endFade) {
+				Destroy(gameObject);
+			} else {
+				float transparency = 1 - (delta - startFade)/(endFade - startFade);
+				Component[] children = gameObject.GetComponentsInChildren(typeof(MeshRenderer));
+
+				foreach (Component c in children) {
+					Color color = c.renderer.material.color;
+					float transparency2 = transparency;
+					color.a = transparency2;
+					c.renderer.material.color = color;
+				}
+			}
+		}
+	}
+}
