@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum ScoreEvent { NONE, BODY, HEAD, EXPLODE };
+
 [System.Serializable]
 public class ScorePair
 {

@@ -475,7 +475,7 @@ public class FLSystem : MonoBehaviour {
 						float buckets = distanceFactor * maxBuckets;
 						
 						ScoreEvent evt = enemyScript.IsAlive() ? 
-							ScoreEvent.EnemyWoundedOtherKill : ScoreEvent.EnemyKilled;
+							ScoreEvent.NONE : ScoreEvent.EXPLODE;
 						
 						ScoreSystem.GetInstance().AddEvent(evt, (int) buckets);
 					}

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum PickupType { Ammo, Minigun, Repair };
+
 [Serializable]
 public class TentScript : MonoBehaviour {
 	public float collisionRadiusSquared = 100;

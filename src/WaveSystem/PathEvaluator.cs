@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+public enum BehaviourType { WAIT, GOTO, EXPLODE, VANISH, SHOOTDOOR };
+
 [Serializable]
 public class PathEvaluator {
 	public GameObject entity;

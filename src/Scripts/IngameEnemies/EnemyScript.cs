@@ -1,5 +1,6 @@
 using UnityEngine;
 
+public enum EnemyType { AK47, RPG, Exploder };
 public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
 
 [RequireComponent(typeof(ThirdPersonPlayerAnimation))]

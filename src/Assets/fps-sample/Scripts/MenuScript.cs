@@ -10,6 +10,10 @@ public class MenuScript : MonoBehaviour {
 	private string authText = String.Empty;
 	public bool menuBool = false;
 
+	public void Start() {
+		StartCoroutine(DoMenuFunction());
+	}
+
 	public void OnGUI() {
 		if (authText.Length > 0) {
 			GUI.skin = skin;

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum MusicMode { ATTACK, DANGER, MESSY, WIN, LOSE, TITLE, NONE };
+
 [System.Serializable]
 public class MusicScript : MonoBehaviour
 {

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public enum CameraAction { LookAtTarget, MoveToTarget, Translate, Rotate, MoveToTransformVector };
+
 [System.Serializable]
 public class CameraScript : MonoBehaviour {
 	public CameraAction action = CameraAction.LookAtTarget;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
+public enum MenuState { MainMenu, Help, Options, Credits, Highscore, Difficulty, IngameMenu, Story, Intro };
 [Serializable]
 public class FLMenu : MonoBehaviour
 {

@@ -1,5 +1,7 @@
 using System;
 
+public enum WeaponState { NOCHANGE, IDLE, SHOOT, RELOAD, EMPTY, START, STOP };
+
 public delegate WeaponState UpdateFuncName();
 
 [Serializable]

@@ -303,7 +303,7 @@ public class ThirdPersonController : MonoBehaviour
                         else
                         {
                             enemy.ApplyDamage( hitInfo.point, (int)weapon.GetBulletDamage() );
-                            scoreEvent = enemy.IsAlive() ? ScoreEvent.NONE : ScoreEvent.KILL;
+                            scoreEvent = enemy.IsAlive() ? ScoreEvent.NONE : ScoreEvent.BODY;
 
                             ScoreSystem.GetInstance().AddEvent( scoreEvent, weapon.bucketScore );
                         }
