@@ -1,6 +1,7 @@
 // The Game level. Map (one frame: x east, z north, y up, ground top at y = 0; play area -100..100):
 //   player start (0,0,0) facing north; camera over the right shoulder, 7 behind
-//   house north (0,70) behind path 1's spawn, house west (-35,30)
+//   house north (0,70) behind path 1's spawn, house west (-35,30), house south (-7,-8) hiding the player from
+//     path 3's door shooter
 //   town hall (-35,0), 20 x 16 x 8, door in its east wall at (-25,0) facing east; barricades 1..6 stacked
 //     outside the door (1 outermost, x -23.25 .. -24.5), Target1..6 a little east of each
 //   tent (25,-15); supplies dropped from 20 up at (15,-8) repair, (20,-2) minigun, (12,-18) ammo
@@ -9,7 +10,7 @@
 //          3 AK47 from the south-west (-30,-70) -> (-20,-35) -> SHOOTDOOR (-13,-14), 18 from the door
 //          4 RPG from the north-west (-45,70) -> (-35,50) -> (-22,28)
 //          5 AK47 from the east (70,30) -> (45,20) -> (45,-5) -> GOTO 2 once more -> VANISH (80,-30)
-//          6 exploder from the south (15,-80) -> (0,-45) -> (-10,-12), waits 6 s (after 2) -> EXPLODE (-13,-1)
+//          6 exploder from the south (15,-80) -> (-5,-50) -> (-22,-20), waits 6 s (after 2) -> EXPLODE (-16,-3)
 //   chickens by the tent (15,-25) (17,-28) (12,-30); football (5,-8)
 //   world bounds: trigger walls just beyond +-100 on all four sides
 using System;
@@ -55,6 +56,7 @@ public static partial class Levels
 		GameObject town = Node("Town", null);
 		Building("HouseNorth", town, V(0, 0, 70), V(12, 6, 10));
 		Building("HouseWest", town, V(-35, 0, 30), V(12, 6, 10));
+		Building("HouseSouth", town, V(-7, 0, -8), V(6, 5, 6));
 
 		GameObject levelData = Node("LevelData", null);
 		GameObject townHall = Node("TownHall", levelData, V(-35, 0, 0));
@@ -117,7 +119,7 @@ public static partial class Levels
 		AddWavePath(paths, 3, EnemyType.AK47, "-30 -70 WAIT 1", "-20 -35 WAIT 0", "-13 -14 SHOOTDOOR");
 		AddWavePath(paths, 4, EnemyType.RPG, "-45 70 WAIT 1", "-35 50 WAIT 3", "-22 28 WAIT 0");
 		AddWavePath(paths, 5, EnemyType.AK47, "70 30 WAIT 1", "45 20 WAIT 2", "45 -5 WAIT 2", "50 8 GOTO 2 1", "80 -30 VANISH");
-		AddWavePath(paths, 6, EnemyType.Exploder, "15 -80 WAIT 1", "0 -45 WAIT 0", "-10 -12 WAIT 6", "-13 -1 EXPLODE");
+		AddWavePath(paths, 6, EnemyType.Exploder, "15 -80 WAIT 1", "-5 -50 WAIT 0", "-22 -20 WAIT 6", "-16 -3 EXPLODE");
 
 		GameObject system = Node("System", null);
 		FLSystem flSystem = Add<FLSystem>(system);
@@ -138,7 +140,7 @@ public static partial class Levels
 		Engine.MakePrefab(flSystem.radioTargetPrefab);
 		flSystem.airsupportPrefab = Node("AirSupport", null);
 		Fade(flSystem.airsupportPrefab, 4.5f, 5);
-		Add<BomberScript>(Aircraft("Bomber", flSystem.airsupportPrefab, V(0, 40, 0), 4));
+		Add<BomberScript>(Aircraft("Bomber", flSystem.airsupportPrefab, V(0, 20, 0), 4));
 		Engine.MakePrefab(flSystem.airsupportPrefab);
 		flSystem.winSequencePrefab = WinSequence();
 		flSystem.messagePrefab = Node("Message", null);

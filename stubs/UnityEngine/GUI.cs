@@ -90,8 +90,8 @@ namespace UnityEngine
 
 		// what the host asked for, answered at the next GUI pass
 		static string pendingClick, hover, pendingText, focused, nextName;
-		static int pendingSlider = -1, sliderCount;
-		static float pendingSliderValue;
+		static readonly Dictionary<int, float> pendingSliders = new Dictionary<int, float>();
+		static int sliderCount;
 		static List<string> record;
 		static int depth;
 		static Vector2 origin;
@@ -100,12 +100,12 @@ namespace UnityEngine
 		internal static void ResetInput()
 		{
 			pendingClick = hover = pendingText = focused = nextName = null;
-			pendingSlider = -1;
+			pendingSliders.Clear();
 			lastScreen = new List<string>();
 		}
 
 		internal static void Click(string caption) { pendingClick = hover = caption; }
-		internal static void Slider(int n, float value) { pendingSlider = n; pendingSliderValue = value; }
+		internal static void Slider(int n, float value) { pendingSliders[n] = value; }
 		internal static void Type(string text) { pendingText = text; }
 
 		static bool Acting { get { return Event.current.type == EventType.MouseUp; } }
@@ -113,14 +113,14 @@ namespace UnityEngine
 		internal static void Frame(List<MonoBehaviour> guis)
 		{
 			Pass(EventType.Layout, KeyCode.None, guis);
-			if (pendingClick != null || pendingSlider >= 0 || pendingText != null)
+			if (pendingClick != null || pendingSliders.Count > 0 || pendingText != null)
 			{
 				Pass(EventType.MouseUp, KeyCode.None, guis);
 				if (pendingClick != null) Engine.Output("note: nothing on screen is captioned \"" + pendingClick + "\"");
-				if (pendingSlider >= 0) Engine.Output("note: there is no slider " + pendingSlider);
+				foreach (int n in pendingSliders.Keys) Engine.Output("note: there is no slider " + n);
 				if (pendingText != null) Engine.Output("note: no text field has the focus");
 				pendingClick = pendingText = null;
-				pendingSlider = -1;
+				pendingSliders.Clear();
 			}
 			foreach (string key in Engine.down) Pass(EventType.KeyDown, Input.ToKeyCode(key), guis);
 			foreach (string key in Engine.up) Pass(EventType.KeyUp, Input.ToKeyCode(key), guis);
@@ -270,10 +270,11 @@ namespace UnityEngine
 		internal static float HorizontalSlider(float value, float leftValue, float rightValue)
 		{
 			sliderCount++;
-			if (Acting && sliderCount == pendingSlider)
+			float wanted;
+			if (Acting && pendingSliders.TryGetValue(sliderCount, out wanted))
 			{
-				value = Mathf.Clamp(pendingSliderValue, Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
-				pendingSlider = -1;
+				value = Mathf.Clamp(wanted, Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
+				pendingSliders.Remove(sliderCount);
 			}
 			Record("slider " + sliderCount + " = " + value.ToString("0.00", CultureInfo.InvariantCulture) + " (" + leftValue.ToString("0.00", CultureInfo.InvariantCulture) + " to " + rightValue.ToString("0.00", CultureInfo.InvariantCulture) + ")");
 			return value;

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// runs the host in this process on typed commands, each test with a PlayerPrefs file of its own
+static class Play
+{
+	public static string PrefsFile;
+
+	public static void FreshPrefs()
+	{
+		PrefsFile = Path.Combine(Path.GetTempPath(), "fl-test-" + Guid.NewGuid().ToString("N") + ".prefs");
+		Environment.SetEnvironmentVariable("FL_PLAYERPREFS", PrefsFile);
+	}
+
+	public static string Run(string level, params string[] commands)
+	{
+		StringWriter output = new StringWriter();
+		Program.Run(level, new StringReader(string.Join("\n", commands)), output);
+		File.AppendAllText("/tmp/fl-tests.log", "=== " + level + "\n" + output.ToString());
+		return output.ToString();
+	}
+
+	// what the last `screen` command printed
+	public static string LastScreen(string output)
+	{
+		int at = output.LastIndexOf("> screen\n", StringComparison.Ordinal);
+		string rest = output.Substring(at + 9);
+		int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
+		return next < 0 ? rest : rest.Substring(0, next);
+	}
+}
