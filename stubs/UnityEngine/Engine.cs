@@ -329,7 +329,8 @@ namespace UnityEngine
 		{
 			string line = e.GetType().Name + ": " + e.Message;
 			Errors.Add(line + "\n" + e.StackTrace);
-			Output("exception: " + line);
+			string at = (e.StackTrace ?? "").Split('\n')[0].Trim();
+			Output("exception: " + line + (at.Length > 0 ? " (" + at + ")" : ""));
 		}
 
 		static List<MonoBehaviour> Running()
@@ -393,11 +394,14 @@ namespace UnityEngine
 			Physics.Step(deltaTime);
 			Animation.Step(deltaTime);
 			Call("LateUpdate");
+			DestroyDue();
 			GUI.Frame(Running().FindAll(b => b.started && Has(b, "OnGUI")));
-			EndOfFrame();
+			DestroyDue();
+			LoadPendingLevel();
 		}
 
-		static void EndOfFrame()
+		// like Unity, objects go after the Update loop and before the screen is drawn
+		static void DestroyDue()
 		{
 			for (int i = 0; i < destroyQueue.Count; i++)
 			{
@@ -406,6 +410,10 @@ namespace UnityEngine
 				destroyQueue.RemoveAt(i--);
 				if (obj) DestroyNow(obj);
 			}
+		}
+
+		static void LoadPendingLevel()
+		{
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;
