@@ -26,7 +26,7 @@ public static partial class Levels
 	static readonly Vector3[] boneOffsets = { Vector3.zero, V(0, 1, 0), V(0, 0.4f, 0), V(0.25f, 0.1f, 0), V(0.05f, -0.15f, 0.05f), V(0.05f, -0.1f, 0.15f), V(0, 0, 0.1f) };
 	static readonly Vector3 hand = V(0.35f, 1.25f, 0.3f);
 
-	static void BuildGame()
+	public static void BuildGame()
 	{
 		GUISkin skin = Skin();
 		GameObject persistent = PersistentPrefab();

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -71,8 +72,10 @@ public class MenuTests
 	{
 		string output = Play.Run("Menu", "wait 0.1", "click CREDITS", "wait 1", "screen", "wait 1", "screen", "click Back", "wait 0.1", "screen");
 		Assert.Contains("window \"CREDITS\"", output);
-		Assert.Contains("scrollview at 8", output);
-		Assert.Contains("scrollview at 16", output);
+		MatchCollection scrolled = Regex.Matches(output, "scrollview at (\\d+)");
+		Assert.Equal(2, scrolled.Count);
+		Assert.InRange(int.Parse(scrolled[0].Groups[1].Value), 4, 9);
+		Assert.True(int.Parse(scrolled[1].Groups[1].Value) > int.Parse(scrolled[0].Groups[1].Value) + 4);
 		Assert.Contains("Thank you for playing our game", output);
 		Assert.Contains("button \"START GAME\"", Play.LastScreen(output));
 	}

@@ -18,8 +18,8 @@ static class Play
 	public static string Run(string level, params string[] commands)
 	{
 		StringWriter output = new StringWriter();
+		Weapon.nextState = 0;
 		Program.Run(level, new StringReader(string.Join("\n", commands)), output);
-		File.AppendAllText("/tmp/fl-tests.log", "=== " + level + "\n" + output.ToString());
 		return output.ToString();
 	}
 

@@ -41,7 +41,8 @@ namespace UnityEngine
 			levels[name] = build;
 		}
 
-		// starts a run anew: every object of the last run goes, the level is built
+		// starts a run anew, as a new start of the player: every object of the last run goes, the clock
+		// starts at 0, the level is built
 		public static void Boot(string level)
 		{
 			foreach (GameObject go in scene.ToArray()) DestroyNow(go);
@@ -51,6 +52,8 @@ namespace UnityEngine
 			nextMouse = Vector2.zero; nextWheel = 0;
 			Errors.Clear();
 			QuitRequested = false;
+			time = realTime = 0;
+			frameCount = 0;
 			timeScale = 1;
 			Played.Clear();
 			Random.Reset();

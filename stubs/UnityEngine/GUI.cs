@@ -89,7 +89,7 @@ namespace UnityEngine
 		}
 
 		// what the host asked for, answered at the next GUI pass
-		static string pendingClick, hover, pendingText, focused, nextName;
+		static string pendingClick, queuedClick, armedClick, hover, pendingText, focused, nextName;
 		static readonly Dictionary<int, float> pendingSliders = new Dictionary<int, float>();
 		static int sliderCount;
 		static List<string> record;
@@ -99,12 +99,13 @@ namespace UnityEngine
 
 		internal static void ResetInput()
 		{
-			pendingClick = hover = pendingText = focused = nextName = null;
+			pendingClick = queuedClick = armedClick = hover = pendingText = focused = nextName = null;
 			pendingSliders.Clear();
 			lastScreen = new List<string>();
 		}
 
-		internal static void Click(string caption) { pendingClick = hover = caption; }
+		// the pointer comes to rest on the control for a frame, then clicks
+		internal static void Click(string caption) { queuedClick = caption; }
 		internal static void Slider(int n, float value) { pendingSliders[n] = value; }
 		internal static void Type(string text) { pendingText = text; }
 
@@ -112,6 +113,10 @@ namespace UnityEngine
 
 		internal static void Frame(List<MonoBehaviour> guis)
 		{
+			pendingClick = armedClick;
+			armedClick = queuedClick;
+			if (queuedClick != null) hover = queuedClick;
+			queuedClick = null;
 			Pass(EventType.Layout, KeyCode.None, guis);
 			if (pendingClick != null || pendingSliders.Count > 0 || pendingText != null)
 			{
