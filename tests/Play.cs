@@ -17,9 +17,15 @@ static class Play
 
 	public static string Run(string level, params string[] commands)
 	{
+		return Run(level, new StringReader(string.Join("\n", commands)));
+	}
+
+	// a run as a new start of the program: the weapons' shared clock of the last run is gone too
+	public static string Run(string level, TextReader input)
+	{
 		StringWriter output = new StringWriter();
 		Weapon.nextState = 0;
-		Program.Run(level, new StringReader(string.Join("\n", commands)), output);
+		Program.Run(level, input, output);
 		return output.ToString();
 	}
 

@@ -36,10 +36,7 @@ public class RoundTests
 
 	static string Run(string commands, Action<FLSystem> set = null, Action<string> at = null)
 	{
-		StringWriter output = new StringWriter();
-		Program.Run("Game", new Script(commands, set, at), output);
-		File.AppendAllText("/tmp/fl-tests.log", "=== Game\n" + output);
-		return output.ToString();
+		return Play.Run("Game", new Script(commands, set, at));
 	}
 
 	// wave 5: AK47 on path 1 at the player, exploder on path 2, RPG on path 4, AK47 on path 5
