@@ -149,7 +149,9 @@ public static partial class Levels
 		flSystem.bootcampPrefab = Node("Bootcamp", null);
 		Add<BootcampScript>(flSystem.bootcampPrefab);
 		Engine.MakePrefab(flSystem.bootcampPrefab);
-		flSystem.ingameMenuPrefab = IngameMenu(skin, persistent);
+		flSystem.ingameMenuPrefab = Node("IngameMenu", null);
+		Menu(flSystem.ingameMenuPrefab, skin, persistent);
+		Engine.MakePrefab(flSystem.ingameMenuPrefab);
 
 		FLHUD hud = Add<FLHUD>(system);
 		hud.skin = skin;
@@ -400,24 +402,6 @@ public static partial class Levels
 		GameObject camera = MainCamera(go);
 		camera.transform.localPosition = V(15, 10, -25);
 		Add<CameraScript>(camera).target = Node("LookTarget", go, V(-20, 2, 0)).transform;
-		Engine.MakePrefab(go);
-		return go;
-	}
-
-	static GameObject IngameMenu(GUISkin skin, GameObject persistent)
-	{
-		GameObject go = Node("IngameMenu", null);
-		FLMenu menu = Add<FLMenu>(go);
-		menu.guiSkin = skin;
-		menu.persistentPrefab = persistent;
-		menu.menuTexture = Tex("menu");
-		menu.storyTexture1 = Tex("story1");
-		menu.storyTexture2 = Tex("story2");
-		menu.storyTexture3 = Tex("story3");
-		menu.loadingTexture = Tex("loading");
-		menu.helpTextureControls = Tex("help-controls");
-		menu.helpTextureGameplay = Tex("help-gameplay");
-		menu.overlayTexture = Tex("overlay");
 		Engine.MakePrefab(go);
 		return go;
 	}

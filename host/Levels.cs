@@ -69,9 +69,17 @@ public static partial class Levels
 		GameObject menuPrefab = Node("MenuPrefab", null);
 		Add<MeshRenderer>(Node("Menu_FBX", menuPrefab));
 
-		FLMenu menu = Add<FLMenu>(Node("Menu", null));
-		menu.guiSkin = Skin();
-		menu.persistentPrefab = PersistentPrefab();
+		Menu(Node("Menu", null), Skin(), PersistentPrefab()).wobbleTransform = menuPrefab.transform;
+
+		Add<MenuScript>(Node("Authentication", null)).skin = Skin();
+	}
+
+	// the main menu, and the in-game menu's prefab
+	static FLMenu Menu(GameObject go, GUISkin skin, GameObject persistent)
+	{
+		FLMenu menu = Add<FLMenu>(go);
+		menu.guiSkin = skin;
+		menu.persistentPrefab = persistent;
 		menu.menuTexture = Tex("menu");
 		menu.storyTexture1 = Tex("story1");
 		menu.storyTexture2 = Tex("story2");
@@ -80,9 +88,7 @@ public static partial class Levels
 		menu.helpTextureControls = Tex("help-controls");
 		menu.helpTextureGameplay = Tex("help-gameplay");
 		menu.overlayTexture = Tex("overlay");
-		menu.wobbleTransform = menuPrefab.transform;
-
-		Add<MenuScript>(Node("Authentication", null)).skin = Skin();
+		return menu;
 	}
 
 	static void BuildScore()
