@@ -203,7 +203,6 @@ namespace UnityEngine
 	{
 		public WWW(string url) { }
 
-		public bool isDone { get { return true; } }
 		public string error { get { return null; } }
 		public string data { get { return "REFUSED. The licence server stand-in grants no licence."; } }
 	}
