@@ -98,7 +98,7 @@ public class RoundTests
 		Assert.InRange(player.transform.position.x, 5, 8);
 		Assert.InRange(player.transform.position.z, 10, 13);
 		Assert.True(player.transform.position.y > 0.5f);
-		Assert.Equal(39, player.transform.eulerAngles.y, 2);
+		Assert.Equal(39, player.transform.rotation.eulerAngles.y, 2);
 		Assert.True(camera.forward.y > 0.1f);
 		Assert.Equal(player.cameraZoomPosition, camera.localPosition);
 		Assert.Equal(player.zoomedRunSpeed, player.GetSpeed());
