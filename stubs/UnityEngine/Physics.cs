@@ -22,11 +22,10 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 		public bool enabled = true;
-		internal bool registered;
 
-		internal override void OnWake() { Physics.Register(this); }
-		internal override void OnRemoved() { Physics.Unregister(this); }
-		internal override void OnCloned() { registered = false; }
+		// each component wakes once, and a copy wakes anew
+		internal override void OnWake() { Physics.colliders.Add(this); }
+		internal override void OnRemoved() { Physics.colliders.Remove(this); }
 
 		// takes part in the physics: alive, enabled, on an active object of the scene
 		internal bool Live
@@ -104,7 +103,6 @@ namespace UnityEngine
 		internal Vector3 pendingForce;     // added forces, applied at the next step
 		internal bool sleeping;
 		internal bool grounded;            // rested on something at the last step
-		internal bool registered;
 		internal HashSet<Collider> contacts = Physics.NewSet();   // colliders touched at the last step
 		internal HashSet<Collider> passing = Physics.NewSet();    // colliders it started inside of: not hit until apart
 
@@ -134,12 +132,11 @@ namespace UnityEngine
 			sleeping = true;
 		}
 
-		internal override void OnWake() { Physics.Register(this); }
-		internal override void OnRemoved() { Physics.Unregister(this); }
+		internal override void OnWake() { Physics.bodies.Add(this); }
+		internal override void OnRemoved() { Physics.bodies.Remove(this); }
 
 		internal override void OnCloned()
 		{
-			registered = false;
 			contacts = Physics.NewSet();
 			passing = Physics.NewSet();
 		}
@@ -239,8 +236,8 @@ namespace UnityEngine
 		const float Floor = 0.7f;       // normal.y above which a contact is below the mover
 		const float Friction = 10f;     // damping of horizontal speed while resting, per second
 
-		static readonly List<Collider> colliders = new List<Collider>();
-		static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+		internal static readonly List<Collider> colliders = new List<Collider>();
+		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
 		static readonly HashSet<Pair> ignored = new HashSet<Pair>();
 
 		// the world position, rotation and scale of a transform, in one walk up its parents
@@ -276,32 +273,6 @@ namespace UnityEngine
 		internal static HashSet<Collider> NewSet()
 		{
 			return new HashSet<Collider>(ReferenceEqualityComparer.Instance);
-		}
-
-		internal static void Register(Collider c)
-		{
-			if (c.registered) return;
-			c.registered = true;
-			colliders.Add(c);
-		}
-
-		internal static void Unregister(Collider c)
-		{
-			c.registered = false;
-			colliders.Remove(c);
-		}
-
-		internal static void Register(Rigidbody b)
-		{
-			if (b.registered) return;
-			b.registered = true;
-			bodies.Add(b);
-		}
-
-		internal static void Unregister(Rigidbody b)
-		{
-			b.registered = false;
-			bodies.Remove(b);
 		}
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
