@@ -163,12 +163,12 @@ public class TownTests
 			"mouse 11 0|wait 0.1|mouse -11 0|wait 3", "The town looks peaceful", "wait 6.15", "you can also jump",
 			"press space|wait 3", "primary tools", "wait 6.15", "Left Mouse Button", "press mouse0|wait 3", "look over the shoulder",
 			"press mouse1|wait 3", "fire much more accurately", "wait 6.15", "switch back", "wait 6.15", "fire less accurately",
-			"wait 6.15", "\"R\" key", "press r|wait 3", "radar on the top-right", "wait 6.15", "take cover", "wait 6.15", "Next wave in",
+			"wait 6.15", "\"R\" key", "press r|wait 3", "radar on the top-right", "wait 6.15", "take cover", "wait 6.15", "red dot on your radar",
 			"mouse -4.212 -0.436|wait 20|press mouse0|wait 0.6|press mouse0|wait 2", "Headshots and explosions", // zoomed at his head
 			"mouse 4.212 0.436|wait 0.1|press mouse1|hold w|wait 1.5|release w|wait 7", "tent icon on your radar", // 39 from the tent
 			"hold s|hold d|wait 2.5", "Walk through the tent", "wait 0.7|release s|release d|wait 3", "Supplies will now be dropped",
 			"hold w|wait 6.9|release w|hold a|wait 3.68|release a|wait 1.5", "Another enemy is approaching", // the camera on path 2
-			"wait 6.15", "Next wave in", // zoomed along path 2 at the dynamite height of the exploder coming down it
+			"wait 6.15", "Shoot his explosives", // zoomed along path 2 at the dynamite height of the exploder coming down it
 			"mouse 1.827 -0.641|wait 0.1|press mouse1|press r|wait 8.4|" + string.Join("|", Enumerable.Repeat("press mouse0|wait 0.55", 8)) + "|wait 1", "Mouse Wheel",
 			"wait 3", "Mouse Wheel", "wheel 1|wait 3", "These will help you in battle", "wait 6.15", "ready for the real deal",
 			"wait 6.15", "button \"VETERAN\"" };
@@ -176,6 +176,7 @@ public class TownTests
 		string[] screens = Screens(Play.Run("Game", commands));
 		for (int i = 1; i < screens.Length; i++)
 			Assert.True(screens[i].Contains(steps[2 * i - 1]), i + ": " + steps[2 * i - 1] + "\n" + screens[i]);
+		Assert.DoesNotContain(screens, screen => screen.Contains("Next wave in"));
 		Assert.Contains("button \"BOOTCAMP\"", screens[screens.Length - 1]);
 		Assert.Equal("Menu", Application.loadedLevelName);
 	}

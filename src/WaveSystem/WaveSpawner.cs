@@ -67,8 +67,6 @@ public class WaveSpawner : MonoBehaviour {
 	public void NextWave () {
 		wave = new Wave(waveDefs[waveIndex % waveDefs.Length]);
 		waveIndex++;
-
-		FLSystem.GetInstance().ShowMessage(Language.MESSAGE_NEXTWAVE, wave.GetWaitTimer());
 	}
 
 	public void Update () {
@@ -78,7 +76,10 @@ public class WaveSpawner : MonoBehaviour {
 		if (wave != null && !wave.Update()) wave = null;
 
 		// in the boot camp BootcampScript starts the waves
-		if (wave == null && Persistent.difficulty != Persistent.DIFF_BOOTCAMP) NextWave();
+		if (wave == null && Persistent.difficulty != Persistent.DIFF_BOOTCAMP) {
+			NextWave();
+			system.ShowMessage(Language.MESSAGE_NEXTWAVE, wave.GetWaitTimer());
+		}
 
 		if (system.debugEnemyHPMode && wave != null) {
 			foreach (GameObject obj in wave.GetEnemies()) {
