@@ -109,7 +109,7 @@ public class MenuTests
 		string output = Play.Run("Menu", "wait 0.1", "click START GAME", "wait 0.1", "screen", "click BACK", "wait 0.1", "screen",
 			"click START GAME", "wait 0.1", "click HARD", "wait 0.1", "screen", "press mouse0", "wait 0.1", "screen", "wait 5.1", "screen",
 			"press mouse0", "wait 0.04", "screen");
-		string[] screens = output.Split("> screen\n");
+		string[] screens = Play.Screens(output);
 		Assert.Contains("button \"VETERAN\"", screens[1]);
 		Assert.Contains("button \"START GAME\"", screens[2]);
 		Assert.Contains("texture story1", screens[3]);

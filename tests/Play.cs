@@ -30,6 +30,11 @@ static class Play
 	}
 
 	// what the last `screen` command printed
+	public static string[] Screens(string output)
+	{
+		return output.Split("> screen\n");
+	}
+
 	public static string LastScreen(string output)
 	{
 		int at = output.LastIndexOf("> screen\n", StringComparison.Ordinal);

@@ -46,18 +46,13 @@ public class RoundTests
 		system.skipToWaveModeNumber = 5;
 	}
 
-	static string[] Screens(string output)
-	{
-		return output.Split("> screen\n");
-	}
-
 	[Fact]
 	public void MenuStartsTheGameAtTheChosenDifficulty()
 	{
 		FLSystem.playerDamagePistol = -1;
 		string output = Play.Run("Menu", "wait 0.1", "click START GAME", "wait 0.1", "click HARD", "wait 0.1", "press mouse0", "wait 0.1",
 			"press mouse0", "wait 0.1", "screen", "press mouse0", "wait 0.5", "screen");
-		Assert.Contains("texture story3", Screens(output)[1]);
+		Assert.Contains("texture story3", Play.Screens(output)[1]);
 		Assert.Contains("label \"04:59\"", Play.LastScreen(output));
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.Equal(40, FLSystem.playerDamagePistol); // DifficultyHard's
@@ -74,7 +69,7 @@ public class RoundTests
 		// hurt by an own rocket at the feet (medium: 25 at most, hard: 50)
 		Persistent.difficulty = Persistent.DIFF_HARD;
 		string output = Run("wait 0.5;screen;sounds;wheel 1;wait 0.5;wheel 1;wait 0.5;mouse 0 -10;press mouse0;wait 0.4;screen;wait 270;screen;sounds");
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		Assert.True(Screen.lockCursor);
 		Assert.Contains("sounds: Danger01", output);
 		foreach (string piece in new[] { "label \"04:59\"", "label \"25/25\"", "texture hud [616,26 12x96]", "label \"0\"", "texture hud [377,273 12x34]",
@@ -122,7 +117,7 @@ public class RoundTests
 				line == "#wall" ? GameObject.Find("/System/BulletWallImpact").particleEmitter.particleCount
 				: line == "#rocket" ? GameObject.Find("EnemyOfficer(Clone)").GetComponent<EnemyScript>().GetHP()
 				: FLSystem.GetInstance().GetPlayerController().GetErrorAccum());
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		string[] sounds = output.Split("sounds: ");
 		Assert.True(seen["#wall"] > 0);
 		Assert.Contains("texture hud [809,25 175x188]", screens[1]);
@@ -148,7 +143,7 @@ public class RoundTests
 	public void WavesComeAlongTheirPathsAndShoot()
 	{
 		string output = Run("wait 0.6;screen;wait 1;screen;wait 27;" + string.Concat(Enumerable.Repeat("wait 0.5;screen;", 16)) + "sounds", Wave5);
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		Assert.Contains("label \"Next wave in 18 seconds\"", screens[1]);
 		Assert.Contains("label \"Next wave in 17 seconds\"", screens[2]);
 		Assert.Equal(4, Regex.Matches(screens[3], "texture hud \\[24,302 18x18\\]").Count);
@@ -177,7 +172,7 @@ public class RoundTests
 				headless = officer.headlessMesh;
 				headExploded = GameObject.Find("HeadExplode(Clone)");
 			});
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		Assert.Same(headless, mesh);
 		Assert.True(headExploded);
 		// body, head, explode
@@ -204,7 +199,7 @@ public class RoundTests
 		output = Run("wait 0.6;hold s;wait 11;#;sounds;screen;wait 11;screen", null, line => timeScale = Time.timeScale);
 		Assert.Equal(0.1f, timeScale);
 		Assert.Matches("sounds: .*Lose01\n", output);
-		Assert.Contains("texture end", Screens(output)[1]);
+		Assert.Contains("texture end", Play.Screens(output)[1]);
 		screen = Play.LastScreen(output);
 		Assert.Contains("label \"Elisha\"", screen);
 		Assert.Contains("label \"Your score: 0\"", screen);

@@ -47,7 +47,7 @@ public class ScoreTests
 		Persistent.totalScore = Won(1000);
 		string output = Play.Run("Score", "wait 7", "click Next", "wait 0.1", "screen", "type Legionnaire", "wait 0.1", "press return", "wait 0.1", "screen",
 			"click Next", "wait 0.1", "screen");
-		string[] screens = output.Split("> screen\n");
+		string[] screens = Play.Screens(output);
 		Assert.Contains("textfield \"Player\" (focused)", screens[1]);
 		Assert.Contains("Please enter your name...", screens[1]);
 		Assert.Contains("label \"Legionnaire\"", screens[2]);

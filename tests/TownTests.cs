@@ -16,8 +16,6 @@ public class TownTests
 		Persistent.difficulty = Persistent.DIFF_MEDIUM;
 	}
 
-	static string[] Screens(string output) { return output.Split("> screen\n"); }
-
 	[Fact]
 	public void DoorIsShotBlownAndBrokenThenCiviliansDieAndTheRoundIsLost()
 	{
@@ -35,7 +33,7 @@ public class TownTests
 			"mouse -21.33 0.98", "wait 0.3", "hold mouse0", "wait 16", "release mouse0", "wait 0.3", "screen", "wait 0.1", "screen", // the Famas
 			"wait 1.5", "wheel 1", "wait 0.5", "wheel 1", "wait 0.5", "press mouse0", "wait 4", "screen", "sounds", // an air raid on the door
 			"wait 13", "screen");
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		Assert.Contains("p_EnemyExplodeInside", screens[1]);
 		Assert.Contains("texture hud [636,26 12x96]", screens[1]);
 		Assert.Contains("Enemies are damaging the barricades!", screens[2] + screens[3]);
@@ -59,7 +57,7 @@ public class TownTests
 			"hold w", "wait 1", "release w", "hold d", "wait 0.5", "release d", "wait 0.1", "screen", // the repair box at (15,-8)
 			"hold w", "wait 0.8", "release w", "hold a", "wait 1.67", "release a", AimDoor, "wait 0.2", "hold mouse0", "wait 3", "release mouse0",
 			"mouse 23.97 0", "wait 40", "hold s", "hold d", "wait 2.5", "release s", "release d", "wait 10", "screen", "sounds");
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		Assert.Contains("texture hud [676,26 12x96]", screens[1]);
 		Assert.Contains("texture hud [223,298 34x30]", screens[2]); // radar: repair box
 		Assert.Contains("texture hud [214,345 46x26]", screens[2]); // radar: ammo crate
@@ -136,7 +134,7 @@ public class TownTests
 			"click HELP", "wait 0.1", "screen", "click Next", "wait 0.1", "screen", "click Next", "wait 0.1", "screen",
 			"click OPTIONS", "wait 0.1", "screen", "click Back", "wait 0.1", "screen", "click RESUME GAME", "wait 1.5", "screen",
 			"press escape", "wait 0.2", "click EXIT GAME", "wait 0.2", "screen");
-		string[] screens = Screens(output);
+		string[] screens = Play.Screens(output);
 		foreach (int i in new[] { 1, 2, 5, 7 })
 		{
 			Assert.Contains("button \"RESUME GAME\"", screens[i]);
@@ -173,7 +171,7 @@ public class TownTests
 			"wait 3", "Mouse Wheel", "wheel 1|wait 3", "These will help you in battle", "wait 6.15", "ready for the real deal",
 			"wait 6.15", "button \"VETERAN\"" };
 		string[] commands = steps.Where((s, i) => i % 2 == 0).SelectMany(s => s.Split('|').Append("screen")).ToArray();
-		string[] screens = Screens(Play.Run("Game", commands));
+		string[] screens = Play.Screens(Play.Run("Game", commands));
 		for (int i = 1; i < screens.Length; i++)
 			Assert.True(screens[i].Contains(steps[2 * i - 1]), i + ": " + steps[2 * i - 1] + "\n" + screens[i]);
 		Assert.DoesNotContain(screens, screen => screen.Contains("Next wave in"));
