@@ -72,6 +72,7 @@ public class RoundTests
 		string[] screens = Play.Screens(output);
 		Assert.True(Screen.lockCursor);
 		Assert.Contains("sounds: Danger01", output);
+		Assert.DoesNotContain("Can't destroy", output); // the weapons' attach nodes go with their game objects
 		foreach (string piece in new[] { "label \"04:59\"", "label \"25/25\"", "texture hud [616,26 12x96]", "label \"0\"", "texture hud [377,273 12x34]",
 			"texture hud [367,317 34x12]", "texture hud [8,8 248x248]", "texture hud [273,262 69x56]", "texture hud [154,275 59x46]",
 			"texture hud [809,25 175x188]", "texture hud [912,53 1x1]", "texture damage at (0,0 1280x1024) (alpha 0.00)" })
@@ -137,6 +138,24 @@ public class RoundTests
 		Assert.Contains("RadioBlast, RadioEmpty, RPGEquip", sounds[5]);
 		Assert.Contains("texture hud [672,382 265x198]", screens[5]);
 		Assert.True(GameObject.Find("AirraidExplosion(Clone)"));
+
+		// a rifleman's hit while the pistol reloads: the reload goes on, the lower hit animation is not played over it
+		bool reloading = false, hitPlayed = true;
+		output = Run("wait 20.9;press mouse0;wait 0.6;press r;wait 0.4;#;sounds", null, line =>
+		{
+			Animation animation = GameObject.Find("/PlayerPrefab/PlayerCharacterFBX").animation;
+			reloading = animation.IsPlaying("Pistol_Reload");
+			hitPlayed = new[] { "HitLeft", "HitRight", "HitBackLeft", "HitBackRight", "HitBackHead" }.Any(animation.IsPlaying);
+		});
+		Assert.Matches("PistolReload, PScreamHit", output);
+		Assert.True(reloading);
+		Assert.False(hitPlayed);
+
+		// much ammo: the radio twice; the bombers share their fly-by clip, which holds one bomber's events (three bombs, vanish)
+		int bomberEvents = 0;
+		Run("wait 0.6;wheel 1;wait 0.5;wheel 1;wait 0.5;wheel 1;wait 0.5;press mouse0;wait 8;press mouse0;wait 2.5;press mouse0;wait 3.7;#",
+			system => system.muchAmmoMode = true, line => bomberEvents = GameObject.Find("Bomber").animation.clip.events.Length);
+		Assert.Equal(4, bomberEvents);
 	}
 
 	[Fact]
@@ -175,8 +194,8 @@ public class RoundTests
 		string[] screens = Play.Screens(output);
 		Assert.Same(headless, mesh);
 		Assert.True(headExploded);
-		// body, head, explode
-		Assert.Matches(new Regex("label \" 1x\"\n.*\nlabel \" 2x\"\n.*\nlabel \" 1x\"\n"), screens[1]);
+		// body, head, explode: each count beside its icon
+		Assert.Matches(new Regex("\\[203,935 123x79\\].*\nlabel \" 1x\"\n.*\\[315,935 123x79\\].*\nlabel \" 2x\"\n.*\\[433,935 123x79\\].*\nlabel \" 1x\"\n"), screens[1]);
 		Assert.Contains("label \"500d + 250B\"", screens[2]);
 		Assert.Contains("label \"750\"", screens[3]);
 		Assert.Equal("Score", Application.loadedLevelName);

@@ -120,9 +120,10 @@ public class Sounds : MonoBehaviour {
 
 	public static void PlayerPlayLooped (string soundname, float volume) {
 		AudioClip clip = GetClip(soundname);
-		if (clip && playerAudio.clip!=clip) {
+		if (clip && (playerAudio.clip!=clip || !playerAudio.loop || !playerAudio.isPlaying)) {
 			playerAudio.clip = clip;
 			playerAudio.loop = true;
+			playerAudio.volume = volume;
 			playerAudio.Play();
 		}
 	}

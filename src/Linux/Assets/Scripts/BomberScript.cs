@@ -3,6 +3,7 @@ using UnityEngine;
 [System.Serializable]
 public class BomberScript : MonoBehaviour {
 	public void Start () {
+		if (animation.clip.events.Length > 0) return; // the clip is shared: an earlier bomber has added the events
 		AnimationEvent aevent;
 		
 		float time = 107.0f/30.0f;

@@ -189,11 +189,11 @@ public class FLHUD : MonoBehaviour
 			Rect headCounterRect = new Rect((float)(319 - 4), (float)935, (float)123, (float)79);
 			Rect explodeCounterRect = new Rect((float)433, (float)935, (float)123, (float)79);
 			drawer.SetCursor(new Vector2(scoreGroupLineAnchor.x * width, scoreGroupLineAnchor.y * height));
-			drawer.Draw(headCounterRect, scoreGroupIconSize, Drawer.ALIGN_CENTERLEFT);
+			drawer.Draw(bodyCounterRect, scoreGroupIconSize, Drawer.ALIGN_CENTERLEFT);
 			drawer.MoveCursor(scoreGroupTextSpacer);
 			drawer.DrawText(string.Format("{0,2}x", grp.numBodyEvents), Drawer.ALIGN_CENTERLEFT);
 			drawer.MoveCursor(scoreGroupIconSpacer);
-			drawer.Draw(bodyCounterRect, scoreGroupIconSize, Drawer.ALIGN_CENTERLEFT);
+			drawer.Draw(headCounterRect, scoreGroupIconSize, Drawer.ALIGN_CENTERLEFT);
 			drawer.MoveCursor(scoreGroupTextSpacer);
 			drawer.DrawText(string.Format("{0,2}x", grp.numHeadEvents), Drawer.ALIGN_CENTERLEFT);
 			drawer.MoveCursor(scoreGroupIconSpacer);

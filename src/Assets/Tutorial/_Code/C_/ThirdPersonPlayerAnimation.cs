@@ -200,7 +200,7 @@ public class ThirdPersonPlayerAnimation
 	private void StopBlend ()
 	{
 		if (currentBlendAnimation != null){
-			animationRoot.Stop(currentBlendAnimation);
+			animationRoot.Stop(currentWeapon.GetName()+currentBlendAnimation);
 			currentBlendAnimation = null;
 		}
 	}
@@ -313,7 +313,7 @@ public class ThirdPersonPlayerAnimation
 				StopBlend();
 				SetMode(PRIO_MOVE, true);
 			}
-			if (!Play ("_Land"))
+			else if (!Play ("_Land"))
 				SetMode(IsMoving() ? PRIO_MOVE : PRIO_STAND, true);
 			break;
 		case 6:		// PRIO_DIE
@@ -335,8 +335,7 @@ public class ThirdPersonPlayerAnimation
 
 	public void PlayAdditive (int addMode, string animation)
 	{
-		string weaponName = currentWeapon.GetName();
-		if (!animationRoot.IsPlaying(weaponName+animation)){
+		if (!animationRoot.IsPlaying(currentAdditiveAnimation)){
 			currentAdditiveAnimation = null;
 			currentAdditiveAnimationPrio = PRIO_ADD_NONE;
 		}

@@ -87,7 +87,7 @@ public class Weapon {
 				Utils.setRender(blastNode, false);
 		}	
 		
-		UnityEngine.Object.Destroy(attachNode);
+		UnityEngine.Object.Destroy(attachNode.gameObject);
 		
 		SetShowWeapon(false);
 	}
