@@ -31,7 +31,7 @@ public static class Program
 			{
 				Execute(line, output);
 			}
-			catch (FormatException)
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
 			{
 				output.WriteLine("error: " + line);
 			}

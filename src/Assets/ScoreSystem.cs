@@ -203,7 +203,7 @@ public class ScoreSystem : MonoBehaviour
 			float scoreFadeoutTimer = currentScoreGroup.timer - scoreTimeout;
 			
 			if (scoreFadeoutTimer < scoreFadeout)
-				currentScoreGroup.alpha = (1 - scoreFadeoutTimer) / scoreFadeout;
+				currentScoreGroup.alpha = 1 - scoreFadeoutTimer / scoreFadeout;
 			else
 				currentScoreGroup.alpha = 0;
 		}
@@ -222,7 +222,7 @@ public class ScoreSystem : MonoBehaviour
 			
 			if (scorePairFadeoutTimer < scorePairFadeout)
 			{
-				scorePair.alpha = (1 - scorePairFadeoutTimer) / scorePairFadeout;
+				scorePair.alpha = 1 - scorePairFadeoutTimer / scorePairFadeout;
 				int addThisRollScore = (int)(Time.deltaTime * scorePair.rollScoreSpeed);
 				score += addThisRollScore;
 				scorePair.rollScoreTotal += addThisRollScore;

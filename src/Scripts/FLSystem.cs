@@ -472,7 +472,7 @@ public class FLSystem : MonoBehaviour {
 						else if (damageType == DMG_SPLASH_DYNAMITE)
 							maxBuckets = playerBucketsDynamiteMaximum;
 						
-						float buckets = distanceFactor * maxBuckets;
+						float buckets = (1-distanceFactor) * maxBuckets;
 						
 						ScoreEvent evt = enemyScript.IsAlive() ? 
 							ScoreEvent.NONE : ScoreEvent.EXPLODE;
@@ -582,7 +582,7 @@ public class FLSystem : MonoBehaviour {
 				
 			// reset timer if we have the same text and it's still visible
 			// some hacks, ugh.
-			if(messageScript.GetText() == Language.MESSAGE_NME_APPROACHING) {
+			if(messageScript.GetText() == text) {
 				messageScript.SetTimer(timer);
 				return null;
 			}

@@ -461,7 +461,8 @@ public class ThirdPersonController : MonoBehaviour
 
     public void Update()
     {
-        hitPoints = Mathf.Min( maxHP, hitPoints + Time.deltaTime * FLSystem.regenerateHPPerSecond );
+        if(IsAlive())
+            hitPoints = Mathf.Min( maxHP, hitPoints + Time.deltaTime * FLSystem.regenerateHPPerSecond );
 
         ValidateDiffuseTexture();
 
