@@ -147,7 +147,7 @@ public class RoundTests
 			reloading = animation.IsPlaying("Pistol_Reload");
 			hitPlayed = new[] { "HitLeft", "HitRight", "HitBackLeft", "HitBackRight", "HitBackHead" }.Any(animation.IsPlaying);
 		});
-		Assert.Matches("PistolReload, PScreamHit", output);
+		Assert.Contains("PistolReload, PScreamHit", output);
 		Assert.True(reloading);
 		Assert.False(hitPlayed);
 
