@@ -20,6 +20,4 @@ public class PropellerRotate : MonoBehaviour
 	{
 		transform.localRotation = Quaternion.AngleAxis(angleRotationSpeed * Time.time + angleOffset, rotationAxis);
 	}
-
-	public void Main () {}
 }

@@ -9,6 +9,4 @@ public class Weapons : MonoBehaviour
 	public static int RPG = 2;
 	public static int RADIO = 3;
 	public static int MINIGUN = 4;
-
-	public void Main () {}
 }

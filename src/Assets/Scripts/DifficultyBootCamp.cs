@@ -60,6 +60,4 @@ public class DifficultyBootCamp : MonoBehaviour
 		FLSystem.civilianMaxHP = 50;
 		FLSystem.exploderCivilianKills = 5;
 	}
-
-	public void Main () {}
 }

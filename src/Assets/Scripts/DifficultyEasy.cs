@@ -60,6 +60,4 @@ public class DifficultyEasy : MonoBehaviour
 		FLSystem.exploderCivilianKills = 5;
 		
 	}
-
-	public void Main () {}
 }

@@ -60,6 +60,4 @@ public class DifficultyHard : MonoBehaviour
 		FLSystem.civilianMaxHP = 50;
 		FLSystem.exploderCivilianKills = 5;
 	}
-
-	public void Main () {}
 }

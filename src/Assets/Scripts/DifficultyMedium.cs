@@ -60,6 +60,4 @@ public class DifficultyMedium : MonoBehaviour
 		FLSystem.civilianMaxHP = 75;
 		FLSystem.exploderCivilianKills = 5;
 	}
-
-	public void Main () {}
 }

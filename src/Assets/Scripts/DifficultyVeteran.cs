@@ -60,6 +60,4 @@ public class DifficultyVeteran : MonoBehaviour
 		FLSystem.civilianMaxHP = 50;
 		FLSystem.exploderCivilianKills = 5;
 	}
-
-	public void Main () {}
 }
