@@ -1,11 +1,8 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Linq;
 
 using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
-[Serializable()]
+[Serializable]
 public class FLHUD : MonoBehaviour
 {
 	public static int ET_NONE = 0;
@@ -13,16 +10,16 @@ public class FLHUD : MonoBehaviour
 	public static int ET_LOSE_CIVILIANS_DEAD = 2;
 	public static int ET_WIN = 3;
 	public GUISkin skin;
-	public Vector2 fpsPlace = new Vector2((float)0.11, (float)0.16242643);
-	public Rect demoLabelRect = new Rect((float)0.2164274, (float)0.958546, (float)100, (float)100);
-	public float demoLabelScale = (float)2;
-	public Vector2 waveSpawnPlace = new Vector2((float)0.5, (float)0.16242643);
-	public Color hudBlendColor = new Color((float)0.796875, (float)0.6640625, (float)0.484375, (float)1);
-	public Color hudTextColor = new Color((float)1, (float)1, (float)1, (float)1);
+	public Vector2 fpsPlace = new Vector2(0.11f, 0.16242643f);
+	public Rect demoLabelRect = new Rect(0.2164274f, 0.958546f, 100, 100);
+	public float demoLabelScale = 2;
+	public Vector2 waveSpawnPlace = new Vector2(0.5f, 0.16242643f);
+	public Color hudBlendColor = new Color(0.796875f, 0.6640625f, 0.484375f, 1);
+	public Color hudTextColor = new Color(1, 1, 1, 1);
 	public Transform townHallTransform;
 	public Transform tentTransform;
-	public float radarRadiusHUD = (float)120;
-	public float radarRadiusWorld = (float)100;
+	public float radarRadiusHUD = 120;
+	public float radarRadiusWorld = 100;
 	public Texture hudTexture;
 	public Texture bucketTexture;
 	public Texture damageTexture;
@@ -47,57 +44,57 @@ public class FLHUD : MonoBehaviour
 	public Vector2 civiliansLeftTextSpacer = new Vector2(218, 65);
 	public Vector2 timeLeftSpacer = new Vector2(10, 10);
 	public Vector2 radarSpacer = new Vector2(10, 10);
-	public Vector2 pistolSpacer = new Vector2((float)93.98673 * (-1), (float)19.71524 * (-1));
-	public Vector2 pistolAmmoSpacer = new Vector2((float)107.7426, (float)29.47821);
-	public Vector2 pistolAmmoSize = new Vector2((float)20.82767, (float)9.433692);
-	public Vector2 famasSpacer = new Vector2((float)93.98673 * (-1), (float)19.71524 * (-1));
-	public Vector2 famasAmmoSpacer = new Vector2((float)199.1609, (float)8.47436);
-	public Vector2 famasAmmoSize = new Vector2((float)24.69539, (float)6.875975);
-	public Vector2 famasClipSpacer = new Vector2((float)185.3875, (float)135.05);
-	public Vector2 rpgSpacer = new Vector2((float)93.98673 * (-1), (float)19.71524 * (-1));
-	public Vector2 rpgAmmoSpacer = new Vector2((float)225.7945, (float)149.1029);
-	public Vector2 radioSpacer = new Vector2((float)93.98673 * (-1), (float)19.71524 * (-1));
-	public Vector2 radioAmmoSpacer = new Vector2((float)41.17657 * (-1), (float)70.0499 * (-1));
-	public Vector2 miniGunSpacer = new Vector2((float)93.98673 * (-1), (float)19.71524 * (-1));
-	public Vector2 miniGunAmmoSpacer = new Vector2((float)225.8694, (float)126.7092);
-	public Vector2 scoreOffset = new Vector2((float)322, (float)176);
-	public Vector2 scoreBucketOffset = new Vector2((float)-39, (float)-17);
-	public Vector2 scoreBucketSize = new Vector2((float)40, (float)40);
-	public Vector2 scoreGroupIconSize = new Vector2((float)50, (float)50);
-	public Vector2 scoreGroupTextSpacer = new Vector2((float)0, (float)0);
-	public Vector2 scoreGroupIconSpacer = new Vector2((float)0, (float)0);
-	public Vector2 scoreGroupLineAnchor = new Vector2((float)0.25, (float)0.1);
-	public Vector2 scorePairLineAnchor = new Vector2((float)0.25, (float)0.1);
-	private Rect[] entranceRects = new Rect[6]{new Rect((float)616, (float)26, (float)12, (float)96), new Rect((float)636, (float)26, (float)12, (float)96), new Rect((float)656, (float)26, (float)12, (float)96), new Rect((float)676, (float)26, (float)12, (float)96), new Rect((float)696, (float)26, (float)12, (float)96), new Rect((float)716, (float)26, (float)12, (float)96)};
-	private static Rect bucketRect = new Rect((float)45, (float)902, (float)52, (float)52);
-	private static Rect[] weaponRects = new Rect[5]{new Rect((float)809, (float)25, (float)175, (float)188), new Rect((float)690, (float)216, (float)251, (float)167), new Rect((float)672, (float)382, (float)265, (float)198), new Rect((float)718, (float)778, (float)135, (float)246), new Rect((float)678, (float)581, (float)259, (float)191)};
-	private static Rect batteryRect = new Rect((float)670, (float)937, (float)24, (float)31);
-	private static Rect timeLeftRect = new Rect((float)472, (float)399, (float)180, (float)67);
-	private static Rect civiliansLeftRect = new Rect((float)269, (float)11, (float)325, (float)177);
-	private static Rect townhallBlipRect = new Rect((float)273, (float)262, (float)69, (float)56);
-	private static Rect toolboxBlipRect = new Rect((float)223, (float)298, (float)34, (float)30);
-	private static Rect ammoboxBlipRect = new Rect((float)214, (float)345, (float)46, (float)26);
-	private static Rect minigunBlipRect = new Rect((float)154, (float)345, (float)45, (float)25);
-	private static Rect tentBlipRect = new Rect((float)154, (float)275, (float)59, (float)46);
-	private static Rect enemyBlipRect = new Rect((float)24, (float)302, (float)18, (float)18);
-	private static Rect blackPixelRect = new Rect((float)912, (float)53, (float)1, (float)1);
-	private static Rect crosshairRectH = new Rect((float)367, (float)317, (float)34, (float)12);
-	private static Rect crosshairRectV = new Rect((float)377, (float)273, (float)12, (float)34);
-	public float crosshairMinScale = (float)1;
-	public float crosshairMaxScale = (float)2;
+	public Vector2 pistolSpacer = new Vector2(-93.98673f, -19.71524f);
+	public Vector2 pistolAmmoSpacer = new Vector2(107.7426f, 29.47821f);
+	public Vector2 pistolAmmoSize = new Vector2(20.82767f, 9.433692f);
+	public Vector2 famasSpacer = new Vector2(-93.98673f, -19.71524f);
+	public Vector2 famasAmmoSpacer = new Vector2(199.1609f, 8.47436f);
+	public Vector2 famasAmmoSize = new Vector2(24.69539f, 6.875975f);
+	public Vector2 famasClipSpacer = new Vector2(185.3875f, 135.05f);
+	public Vector2 rpgSpacer = new Vector2(-93.98673f, -19.71524f);
+	public Vector2 rpgAmmoSpacer = new Vector2(225.7945f, 149.1029f);
+	public Vector2 radioSpacer = new Vector2(-93.98673f, -19.71524f);
+	public Vector2 radioAmmoSpacer = new Vector2(-41.17657f, -70.0499f);
+	public Vector2 miniGunSpacer = new Vector2(-93.98673f, -19.71524f);
+	public Vector2 miniGunAmmoSpacer = new Vector2(225.8694f, 126.7092f);
+	public Vector2 scoreOffset = new Vector2(322, 176);
+	public Vector2 scoreBucketOffset = new Vector2(-39, -17);
+	public Vector2 scoreBucketSize = new Vector2(40, 40);
+	public Vector2 scoreGroupIconSize = new Vector2(50, 50);
+	public Vector2 scoreGroupTextSpacer = new Vector2(0, 0);
+	public Vector2 scoreGroupIconSpacer = new Vector2(0, 0);
+	public Vector2 scoreGroupLineAnchor = new Vector2(0.25f, 0.1f);
+	public Vector2 scorePairLineAnchor = new Vector2(0.25f, 0.1f);
+	private Rect[] entranceRects = new Rect[6]{new Rect(616, 26, 12, 96), new Rect(636, 26, 12, 96), new Rect(656, 26, 12, 96), new Rect(676, 26, 12, 96), new Rect(696, 26, 12, 96), new Rect(716, 26, 12, 96)};
+	private static Rect bucketRect = new Rect(45, 902, 52, 52);
+	private static Rect[] weaponRects = new Rect[5]{new Rect(809, 25, 175, 188), new Rect(690, 216, 251, 167), new Rect(672, 382, 265, 198), new Rect(718, 778, 135, 246), new Rect(678, 581, 259, 191)};
+	private static Rect batteryRect = new Rect(670, 937, 24, 31);
+	private static Rect timeLeftRect = new Rect(472, 399, 180, 67);
+	private static Rect civiliansLeftRect = new Rect(269, 11, 325, 177);
+	private static Rect townhallBlipRect = new Rect(273, 262, 69, 56);
+	private static Rect toolboxBlipRect = new Rect(223, 298, 34, 30);
+	private static Rect ammoboxBlipRect = new Rect(214, 345, 46, 26);
+	private static Rect minigunBlipRect = new Rect(154, 345, 45, 25);
+	private static Rect tentBlipRect = new Rect(154, 275, 59, 46);
+	private static Rect enemyBlipRect = new Rect(24, 302, 18, 18);
+	private static Rect blackPixelRect = new Rect(912, 53, 1, 1);
+	private static Rect crosshairRectH = new Rect(367, 317, 34, 12);
+	private static Rect crosshairRectV = new Rect(377, 273, 12, 34);
+	public float crosshairMinScale = 1;
+	public float crosshairMaxScale = 2;
 	public int crosshairMinSpacer = 10;
 	public int crosshairMaxSpacer = 10;
 	public float crosshairFactor = 0;
-	public float endTextureSize = (float)1024;
-	public Vector2 endTextureOffsetWin = new Vector2((float)0.5, (float)0.8);
-	public Vector2 endTextureOffsetLose = new Vector2((float)0.5, (float)0.5);
-	private Vector4 hitCircle = new Vector4((float)299, (float)570, (float)256, (float)23);
+	public float endTextureSize = 1024;
+	public Vector2 endTextureOffsetWin = new Vector2(0.5f, 0.8f);
+	public Vector2 endTextureOffsetLose = new Vector2(0.5f, 0.5f);
+	private Vector4 hitCircle = new Vector4(299, 570, 256, 23);
 	public int hitCircleRadius = 132;
-	public float hitCircleScale = (float)0.5249081;
-	private static float[] textureVDiv = new float[4]{(float)1, (float)0.71, (float)0.378, (float)0};
-	private static Rect hitDirectionUpperCenter = new Rect((float)472, (float)(566 - 16), (float)167, (float)(42 + 16));
-	private static Rect hitDirectionUpperLeft = new Rect((float)(326 - 14), (float)(597 - 14), (float)(124 + 14), (float)(124 + 14));
-	private static Rect hitDirectionLeftCenter = new Rect((float)(300 - 14), (float)744, (float)(32 + 14), (float)167);
+	public float hitCircleScale = 0.5249081f;
+	private static float[] textureVDiv = new float[4]{1, 0.71f, 0.378f, 0};
+	private static Rect hitDirectionUpperCenter = new Rect(472, 566 - 16, 167, 42 + 16);
+	private static Rect hitDirectionUpperLeft = new Rect(326 - 14, 597 - 14, 124 + 14, 124 + 14);
+	private static Rect hitDirectionLeftCenter = new Rect(300 - 14, 744, 32 + 14, 167);
 	private static Rect[] hitDirectionRects = new Rect[3]{hitDirectionUpperCenter, hitDirectionUpperLeft, hitDirectionLeftCenter};
 	private static int[][] alignHitDirectionRects = new int[][]{new int[]{0, Drawer.FLIP_NONE}, new int[]{1, Drawer.FLIP_X}, new int[]{2, Drawer.FLIP_X}, new int[]{1, Drawer.FLIP_X | Drawer.FLIP_Y}, new int[]{0, Drawer.FLIP_Y}, new int[]{1, Drawer.FLIP_Y}, new int[]{2, Drawer.FLIP_NONE}, new int[]{1, Drawer.FLIP_NONE}};
 	private float[] hitDirectionTimers = new float[8];
@@ -138,12 +135,11 @@ public class FLHUD : MonoBehaviour
 		Vector3 localDiff = playerTransform.InverseTransformDirection(diff);
 		localDiff.y = 0;
 		float scaleFactor = radarRadiusHUD / Mathf.Max(radarRadiusWorld, localDiff.magnitude);
-		return new Vector2(localDiff.x * scaleFactor, localDiff.z * (-1) * scaleFactor);
+		return new Vector2(localDiff.x * scaleFactor, -localDiff.z * scaleFactor);
 	}
 	public void DrawRadarBlip(Vector2 radarCenter, Transform playerTransform, Transform @object, Rect objRect)
 	{
-		Vector2 localProj; localProj = default(Vector2);
-		localProj = ProjectMinimap(playerTransform, @object);
+		Vector2 localProj = ProjectMinimap(playerTransform, @object);
 		drawer.SetCursor(radarCenter);
 		drawer.MoveCursor(localProj);
 		drawer.Draw(objRect, Drawer.ALIGN_CENTER);
@@ -170,7 +166,6 @@ public class FLHUD : MonoBehaviour
 		drawer.MoveCursor(scoreBucketOffset);
 		drawer.SetTexture(bucketTexture);
 		int localBucketFrame;
-		localBucketFrame = default(int);
 		if (pair.alpha < 1 && pair.alpha > 0)
 			localBucketFrame = (int)((1 - pair.alpha) * 16);
 		else
@@ -185,9 +180,9 @@ public class FLHUD : MonoBehaviour
 			float startAlpha = drawer.color.a;
 			drawer.textColor.a = grp.alpha;
 			drawer.color.a = grp.alpha;
-			Rect bodyCounterRect = new Rect((float)(197 + 6), (float)935, (float)123, (float)79);
-			Rect headCounterRect = new Rect((float)(319 - 4), (float)935, (float)123, (float)79);
-			Rect explodeCounterRect = new Rect((float)433, (float)935, (float)123, (float)79);
+			Rect bodyCounterRect = new Rect(197 + 6, 935, 123, 79);
+			Rect headCounterRect = new Rect(319 - 4, 935, 123, 79);
+			Rect explodeCounterRect = new Rect(433, 935, 123, 79);
 			drawer.SetCursor(new Vector2(scoreGroupLineAnchor.x * width, scoreGroupLineAnchor.y * height));
 			drawer.Draw(bodyCounterRect, scoreGroupIconSize, Drawer.ALIGN_CENTERLEFT);
 			drawer.MoveCursor(scoreGroupTextSpacer);
@@ -224,12 +219,12 @@ public class FLHUD : MonoBehaviour
 		drawer.SetCursor(new Vector2(width / 2, height / 2));
 		Vector2 crosshairSize = Mathf.Lerp(crosshairMinScale, crosshairMaxScale, crosshairFactor) * new Vector2(crosshairRectV.width, crosshairRectV.height);
 		float crosshairSpacer = Mathf.Lerp(crosshairMinSpacer, crosshairMaxSpacer, crosshairFactor);
-		drawer.MoveCursor(new Vector2(0, crosshairSpacer * (-1)));
+		drawer.MoveCursor(new Vector2(0, -crosshairSpacer));
 		drawer.Draw(crosshairRectV, crosshairSize, Drawer.ALIGN_BOTTOMCENTER);
 		drawer.MoveCursor(new Vector2(0, 2 * crosshairSpacer));
 		drawer.Draw(crosshairRectV, crosshairSize, Drawer.ALIGN_TOPCENTER);
 		Vector2 crosshairHSize = new Vector2(crosshairSize.y, crosshairSize.x);
-		drawer.MoveCursor(new Vector2(crosshairSpacer * (-1), crosshairSpacer * (-1)));
+		drawer.MoveCursor(new Vector2(-crosshairSpacer, -crosshairSpacer));
 		drawer.Draw(crosshairRectH, crosshairHSize, Drawer.ALIGN_CENTERRIGHT);
 		drawer.MoveCursor(new Vector2(2 * crosshairSpacer, 0));
 		drawer.Draw(crosshairRectH, crosshairHSize, Drawer.ALIGN_CENTERLEFT);
@@ -237,17 +232,17 @@ public class FLHUD : MonoBehaviour
 	public void OnGUI()
 	{
 		GUI.skin = skin;
-		if (Event.current.type == UnityEngine.EventType.Repaint)
+		if (Event.current.type == EventType.Repaint)
 		{
 			int width = Screen.width;
 			int height = Screen.height;
-			Rect rect; rect = default(Rect);
+			Rect rect = default(Rect);
 			ThirdPersonController ctrl = FLSystem.GetInstance().GetPlayerController();
 			if (ctrl)
 			{
 				float playerInjuryFactor = 1 - ctrl.GetHitPoints() / ctrl.GetMaxHitPoints();
-				Color damageColor = new Color((float)0.3, (float)0.3, (float)0.3, (float)0.5 * playerInjuryFactor * playerInjuryFactor * playerInjuryFactor);
-				Graphics.DrawTexture(new Rect(0, 0, width, height), damageTexture, new Rect((float)0, (float)0, (float)1, (float)1), 0, 0, 0, 0, damageColor, null);
+				Color damageColor = new Color(0.3f, 0.3f, 0.3f, 0.5f * playerInjuryFactor * playerInjuryFactor * playerInjuryFactor);
+				Graphics.DrawTexture(new Rect(0, 0, width, height), damageTexture, new Rect(0, 0, 1, 1), 0, 0, 0, 0, damageColor, null);
 			}
 			Persistent.GetInstance().DrawVignette();
 			drawer.SetCursor(new Vector2(rect.x + rect.width, 0));
@@ -280,22 +275,22 @@ public class FLHUD : MonoBehaviour
 				Vector2 radarCenter = GetCenter(rect);
 				DrawRadarBlip(radarCenter, playerTransform, townHallTransform, townhallBlipRect);
 				TentScript tentItemScript = (TentScript)tentTransform.GetComponent(typeof(TentScript));
-				if ((bool)tentItemScript)
+				if (tentItemScript)
 				{
 					Color oldColor = default(Color);
 					if (!tentItemScript.CanUse())
 					{
 						oldColor = drawer.color;
-						drawer.color = new Color((float)0.1, (float)0.1, (float)0.1, (float)0.5);
+						drawer.color = new Color(0.1f, 0.1f, 0.1f, 0.5f);
 					}
 					DrawRadarBlip(radarCenter, playerTransform, tentTransform, tentBlipRect);
 					if (!tentItemScript.CanUse())
 						drawer.color = oldColor;
-					GameObject repairItem; repairItem = tentItemScript.GetPickup(PickupType.Repair);
-					if ((bool)repairItem)
+					GameObject repairItem = tentItemScript.GetPickup(PickupType.Repair);
+					if (repairItem)
 						DrawRadarBlip(radarCenter, playerTransform, repairItem.transform, toolboxBlipRect);
-					GameObject ammoItem; ammoItem = tentItemScript.GetPickup(PickupType.Ammo);
-					if ((bool)ammoItem)
+					GameObject ammoItem = tentItemScript.GetPickup(PickupType.Ammo);
+					if (ammoItem)
 						DrawRadarBlip(radarCenter, playerTransform, ammoItem.transform, ammoboxBlipRect);
 				}
 				Wave currentWave = WaveSpawner.GetInstance().GetWave();
@@ -366,12 +361,12 @@ public class FLHUD : MonoBehaviour
 			if (lowbeepIndex < lowbeeps.Length && timeLeft < lowbeeps[lowbeepIndex])
 			{
 				Sounds.PlayerPlayOneShot("beep-Low", Sounds.VOLUME_BEEP_LOW);
-				lowbeepIndex = lowbeepIndex + 1;
+				lowbeepIndex++;
 			}
 			if (highbeepIndex < highbeeps.Length && timeLeft < highbeeps[highbeepIndex])
 			{
 				Sounds.PlayerPlayOneShot("beep-High", Sounds.VOLUME_BEEP_HIGH);
-				highbeepIndex = highbeepIndex + 1;
+				highbeepIndex++;
 			}
 			if (!(timeLeft > 0))
 			{
@@ -391,9 +386,9 @@ public class FLHUD : MonoBehaviour
 		float locHeight = scale * endTextureSize * (vdiv2 - vdiv1);
 		Vector2 finalSpacer = endTextureIndex != ET_WIN ? endTextureOffsetLose : endTextureOffsetWin;
 		Rect locRect = new Rect(finalSpacer.x * Screen.width - 0.5f * locWidth, finalSpacer.y * Screen.height - 0.5f * locHeight, locWidth, locHeight);
-		Color vignetteColor = new Color((float)0.5, (float)0.5, (float)0.5, Mathf.Min(0.25f * endTextureTimer, (float)0.5));
+		Color vignetteColor = new Color(0.5f, 0.5f, 0.5f, Mathf.Min(0.25f * endTextureTimer, 0.5f));
 		endTextureTimer += Time.deltaTime / Time.timeScale;
-		Graphics.DrawTexture(locRect, endTexture, new Rect((float)0, vdiv1, (float)1, vdiv2 - vdiv1), 0, 0, 0, 0, vignetteColor, null);
+		Graphics.DrawTexture(locRect, endTexture, new Rect(0, vdiv1, 1, vdiv2 - vdiv1), 0, 0, 0, 0, vignetteColor, null);
 	}
 	public void SetEndTexture(int textureID)
 	{
@@ -407,25 +402,22 @@ public class FLHUD : MonoBehaviour
 	private void DrawHitDirection()
 	{
 		float time = Time.time;
-		for (int hitIdx = 0; hitIdx < 8; hitIdx = hitIdx + 1)
+		for (int hitIdx = 0; hitIdx < 8; hitIdx++)
 			if (hitDirectionTimers[hitIdx] > time)
 			{
-				float localX = Mathf.Sin(hitIdx * 0.25f * (float)Math.PI);
-				float localY = Mathf.Cos(hitIdx * 0.25f * (float)Math.PI);
-				drawer.SetCursor(new Vector2((float)0.5 * Screen.width, (float)0.5 * Screen.height));
-				drawer.MoveCursor(new Vector2(localX * hitCircleRadius, localY * (-1) * hitCircleRadius));
+				float localX = Mathf.Sin(hitIdx * 0.25f * Mathf.PI);
+				float localY = Mathf.Cos(hitIdx * 0.25f * Mathf.PI);
+				drawer.SetCursor(new Vector2(0.5f * Screen.width, 0.5f * Screen.height));
+				drawer.MoveCursor(new Vector2(localX * hitCircleRadius, -localY * hitCircleRadius));
 				Rect localRect = hitDirectionRects[alignHitDirectionRects[hitIdx][0]];
 				drawer.Draw(localRect, new Vector2(hitCircleScale * localRect.width, hitCircleScale * localRect.height), Drawer.ALIGN_CENTER, alignHitDirectionRects[hitIdx][1]);
 			}
 	}
 	public TentScript GetTentScript()
 	{
-		TentScript tentScript; tentScript = null;
+		TentScript tentScript = null;
 		if (tentTransform)
 			tentScript = (TentScript)tentTransform.GetComponent(typeof(TentScript));
 		return tentScript;
-	}
-	public void Main()
-	{
 	}
 }
