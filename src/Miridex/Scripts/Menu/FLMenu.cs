@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 public enum MenuState { MainMenu, Help, Options, Credits, Highscore, Difficulty, IngameMenu, Story, Intro };
 [Serializable]
 public class FLMenu : MonoBehaviour
@@ -75,11 +72,10 @@ public class FLMenu : MonoBehaviour
 	};
 	public void Awake()
 	{
-		FLMenu _ = this;
 		isMainMenu = Application.loadedLevelName == "Menu";
 		if (isMainMenu && !wobbleTransform)
 		{
-			throw new Exception("Please assign thiswobbleTransform");
+			throw new Exception("Please assign wobbleTransform");
 		}
 		if (!overlayTexture)
 		{
@@ -123,14 +119,14 @@ public class FLMenu : MonoBehaviour
 			wobbleRotation = wobbleTransform.rotation;
 		}
 		Persistent.Bootstrap(persistentPrefab);
-		GameObject normalizedMenu = GameObject.Find("/MenuPrefab/Menu_FBX");
-		if (normalizedMenu)
+		GameObject menuObject = GameObject.Find("/MenuPrefab/Menu_FBX");
+		if (menuObject)
 		{
-			menuBackground = normalizedMenu;
+			menuBackground = menuObject;
 		}
 		if (isMainMenu)
 		{
-			_.SetMode(Persistent.ingameMenu);
+			SetMode(Persistent.ingameMenu);
 			Sounds.SetPlayerAudio(Camera.main.audio);
 			Persistent.SetLockCursor(false);
 		}
@@ -142,14 +138,13 @@ public class FLMenu : MonoBehaviour
 	}
 	private void SetMode(int mode)
 	{
-		FLMenu _ = this;
 		if (mode == Persistent.MENUSTART_MAINMENU)
 		{
 			menuState = MenuState.MainMenu;
 			Utils.SetEnabled(menuBackground, true);
 			Camera.main.backgroundColor = Color.white;
 			Camera.main.transform.parent = GameObject.Find("Camera").transform;
-			_.StartMusic();
+			StartMusic();
 		}
 		else if (mode == Persistent.MENUSTART_INTRO)
 		{
@@ -163,7 +158,7 @@ public class FLMenu : MonoBehaviour
 			Utils.SetEnabled(menuBackground, true);
 			Camera.main.backgroundColor = Color.white;
 			Camera.main.transform.parent = GameObject.Find("Camera").transform;
-			_.StartMusic();
+			StartMusic();
 		}
 	}
 	public void Start()
@@ -189,13 +184,12 @@ public class FLMenu : MonoBehaviour
 	}
 	public void Update()
 	{
-		FLMenu _ = this;
 		switch (menuState)
 		{
 		case MenuState.MainMenu:
 			if (wobbleTransform)
 			{
-				wobbleVector.x = Mathf.Clamp((Input.GetAxis("Mouse Y") * wobbleMouseMultiplier) + wobbleVector.x, wobbleMouseMargin * -1, wobbleMouseMargin);
+				wobbleVector.x = Mathf.Clamp((Input.GetAxis("Mouse Y") * wobbleMouseMultiplier) + wobbleVector.x, -wobbleMouseMargin, wobbleMouseMargin);
 				wobbleVector.x *= (1f - (Time.deltaTime * wobbleMouseDecay));
 				wobbleVector.y = Mathf.Sin(Time.time * wobbleTimeMultiplier) * wobbleTimeAmplitude;
 				Quaternion mouseRotation = Quaternion.Euler(wobbleVector.x, 0, wobbleVector.y);
@@ -210,8 +204,8 @@ public class FLMenu : MonoBehaviour
 			storyTimer += Time.deltaTime;
 			if ((storyTimer > logoTime) || (Input.GetButtonDown("Fire1") && Time.time > .5f))
 			{
-				_.SetMode(Persistent.MENUSTART_MAINMENU);
-				_.StartMusic();
+				SetMode(Persistent.MENUSTART_MAINMENU);
+				StartMusic();
 			}
 			break;
 		case MenuState.Story:
@@ -222,7 +216,7 @@ public class FLMenu : MonoBehaviour
 				storyTimer = 0;
 				if (storyIndex > 2)
 				{
-					StartCoroutine(_.NextLevelCoroutine());
+					StartCoroutine(NextLevelCoroutine());
 				}
 			}
 			break;
@@ -236,7 +230,7 @@ public class FLMenu : MonoBehaviour
 	{
 		if (Event.current.type == EventType.Repaint && GUI.tooltip != lastToolTip)
 		{
-			if (GUI.tooltip != (new string(char.MinValue, 0)))
+			if (GUI.tooltip != string.Empty)
 			{
 				Sounds.PlayerPlay("MouseOver", Sounds.VOLUME_MENU_MOUSEOVER);
 			}
@@ -245,7 +239,6 @@ public class FLMenu : MonoBehaviour
 	}
 	public void OnGUI()
 	{
-		FLMenu _ = this;
 		GUI.skin = guiSkin;
 		if (Event.current.type == EventType.Repaint)
 		{
@@ -256,43 +249,43 @@ public class FLMenu : MonoBehaviour
 			}
 		}
 		int windowId = (int)menuState;
-		var screenScale = new Vector2((float)Screen.height / virtualHeight, (float)Screen.height / virtualHeight);
+		var screenScale = new Vector2(Screen.height / virtualHeight, Screen.height / virtualHeight);
 		switch (menuState)
 		{
 		case MenuState.MainMenu:
 			SetMatrix(new Vector2(Screen.width - screenScale.x * (mainMenuRect.width + mainMenuRect.x), (Screen.height - screenScale.y * mainMenuRect.height) / 2), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, mainMenuRect.width, mainMenuRect.height), id => _.DoMainMenu(), string.Empty, GUI.skin.GetStyle("windowmain"));
+			GUI.Window(windowId, new Rect(0, 0, mainMenuRect.width, mainMenuRect.height), id => DoMainMenu(), string.Empty, GUI.skin.GetStyle("windowmain"));
 			break;
 		case MenuState.Help:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * helpMenuSize.x), .5f * (Screen.height - screenScale.y * helpMenuSize.y)), screenScale);
 			var helpMenuTitle = (helpMenuIndex == 0) ? "CONTROLS" : "GAMEPLAY";
-			GUI.Window(windowId, new Rect(0, 0, helpMenuSize.x, helpMenuSize.y), id => _.DoHelpMenu(), helpMenuTitle, GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, helpMenuSize.x, helpMenuSize.y), id => DoHelpMenu(), helpMenuTitle, GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.Options:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * optionsMenuSize.x), .5f * (Screen.height - screenScale.y * optionsMenuSize.y)), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, optionsMenuSize.x, optionsMenuSize.y), id => _.DoOptionsMenu(), "OPTIONS", GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, optionsMenuSize.x, optionsMenuSize.y), id => DoOptionsMenu(), "OPTIONS", GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.Credits:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * creditsMenuSize.x), .5f * (Screen.height - screenScale.y * creditsMenuSize.y)), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, creditsMenuSize.x, creditsMenuSize.y), id => _.DoCreditsMenu(), "CREDITS", GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, creditsMenuSize.x, creditsMenuSize.y), id => DoCreditsMenu(), "CREDITS", GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.Highscore:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * highscoreMenuSize.x), .5f * (Screen.height - screenScale.y * highscoreMenuSize.y)), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, highscoreMenuSize.x, highscoreMenuSize.y), id => _.DoHighscoreMenu(), string.Empty, GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, highscoreMenuSize.x, highscoreMenuSize.y), id => DoHighscoreMenu(), string.Empty, GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.Difficulty:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * difficultyMenuSize.x), .5f * (Screen.height - screenScale.y * difficultyMenuSize.y)), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, difficultyMenuSize.x, difficultyMenuSize.y), id => _.DoDifficultyMenu(), string.Empty, GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, difficultyMenuSize.x, difficultyMenuSize.y), id => DoDifficultyMenu(), string.Empty, GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.IngameMenu:
 			SetMatrix(new Vector2(.5f * (Screen.width - screenScale.x * ingameMenuSize.x), .5f * (Screen.height - screenScale.y * ingameMenuSize.y)), screenScale);
-			GUI.Window(windowId, new Rect(0, 0, ingameMenuSize.x, ingameMenuSize.y), id => _.DoIngameMenu(), string.Empty, GUI.skin.GetStyle("window"));
+			GUI.Window(windowId, new Rect(0, 0, ingameMenuSize.x, ingameMenuSize.y), id => DoIngameMenu(), string.Empty, GUI.skin.GetStyle("window"));
 			break;
 		case MenuState.Story:
-			_.ShowStory();
+			ShowStory();
 			break;
 		case MenuState.Intro:
-			_.ShowIntro();
+			ShowIntro();
 			break;
 		}
 	}
@@ -324,12 +317,11 @@ public class FLMenu : MonoBehaviour
 	}
 	public void DoMainMenu()
 	{
-		FLMenu _ = this;
 		GUILayout.BeginVertical();
 		BeginX();
 		if (GUILayout.Button(CreateContent("START GAME")))
 		{
-			_.SelectMenu(MenuState.Difficulty);
+			SelectMenu(MenuState.Difficulty);
 		}
 		EndX();
 		GUILayout.Space(mainMenuSpacer);
@@ -337,28 +329,28 @@ public class FLMenu : MonoBehaviour
 		if (GUILayout.Button(CreateContent("HELP")))
 		{
 			helpMenuIndex = 0;
-			_.SelectMenu(MenuState.Help);
+			SelectMenu(MenuState.Help);
 		}
 		EndX();
 		GUILayout.Space(mainMenuSpacer);
 		BeginX();
 		if (GUILayout.Button(CreateContent("OPTIONS")))
 		{
-			_.SelectMenu(MenuState.Options);
+			SelectMenu(MenuState.Options);
 		}
 		EndX();
 		GUILayout.Space(mainMenuSpacer);
 		BeginX();
 		if (GUILayout.Button(CreateContent("CREDITS")))
 		{
-			_.SelectMenu(MenuState.Credits);
+			SelectMenu(MenuState.Credits);
 		}
 		EndX();
 		GUILayout.Space(mainMenuSpacer);
 		BeginX();
 		if (GUILayout.Button(CreateContent("HIGHSCORES")))
 		{
-			_.SelectMenu(MenuState.Highscore);
+			SelectMenu(MenuState.Highscore);
 		}
 		EndX();
 		GUILayout.Space(mainMenuSpacer);
@@ -369,11 +361,10 @@ public class FLMenu : MonoBehaviour
 		}
 		EndX();
 		GUILayout.EndVertical();
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void DoDifficultyMenu()
 	{
-		FLMenu _ = this;
 		GUILayout.BeginVertical();
 		foreach (object[] diff in difficulties)
 		{
@@ -389,7 +380,7 @@ public class FLMenu : MonoBehaviour
 				else
 				{
 					Persistent.difficulty = (int)difficulty;
-					_.SelectMenu(MenuState.Story);
+					SelectMenu(MenuState.Story);
 					storyIndex = 0;
 					storyTimer = 0;
 				}
@@ -400,11 +391,11 @@ public class FLMenu : MonoBehaviour
 		BeginX();
 		if (GUILayout.Button(CreateContent("BACK")))
 		{
-			_.SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
+			SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
 		}
 		EndX();
 		GUILayout.EndVertical();
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	private static void BeginX()
 	{
@@ -418,7 +409,6 @@ public class FLMenu : MonoBehaviour
 	}
 	public void DoOptionsMenu()
 	{
-		FLMenu _ = this;
 		GUILayout.BeginVertical();
 		Persistent persistent = Persistent.GetInstance();
 		var settings = persistent.settings;
@@ -437,10 +427,10 @@ public class FLMenu : MonoBehaviour
 		GUILayout.Space(optionsMenuSpacer);
 		GUILayout.Label("Music Volume", labelStyle);
 		BeginX();
-		var tmpMusicVolume = GUILayout.HorizontalSlider(settings.musicVolume, 0f, 1f, layoutWidth);
-		if (tmpMusicVolume != settings.musicVolume)
+		var newMusicVolume = GUILayout.HorizontalSlider(settings.musicVolume, 0f, 1f, layoutWidth);
+		if (newMusicVolume != settings.musicVolume)
 		{
-			settings.musicVolume = tmpMusicVolume;
+			settings.musicVolume = newMusicVolume;
 			settings.ValidateMusicVolume();
 		}
 		EndX();
@@ -472,16 +462,15 @@ public class FLMenu : MonoBehaviour
 		}
 		if (GUILayout.Button(CreateContent("Back")))
 		{
-			_.SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
+			SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
 			persistent.SaveSettings();
 		}
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void DoCreditsMenu()
 	{
-		FLMenu _ = this;
 		var labelStyle = GUI.skin.GetStyle("Label");
 		labelStyle.alignment = TextAnchor.UpperCenter;
 		creditsScrollPosition = GUI.BeginScrollView(creditsMenuScrollViewRect, creditsScrollPosition, creditsMenuScrollViewInsideRect);
@@ -490,13 +479,12 @@ public class FLMenu : MonoBehaviour
 		creditsScrollPosition.y += Time.deltaTime * creditsScrollSpeed;
 		if (GUI.Button(creditsMenuButtonRect, CreateContent("Back")))
 		{
-			_.SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
+			SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
 		}
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void DoHelpMenu()
 	{
-		FLMenu _ = this;
 		var helpTexture = (helpMenuIndex == 0) ? helpTextureControls : helpTextureGameplay;
 		GUI.Label(helpMenuLabelRect, helpTexture);
 		if (GUI.Button(helpMenuButtonRect, CreateContent("Next")))
@@ -504,14 +492,14 @@ public class FLMenu : MonoBehaviour
 			helpMenuIndex++;
 			if (helpMenuIndex == 2)
 			{
-				_.SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
+				SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
 			}
 			else
 			{
 				PlaySelectSound();
 			}
 		}
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void DrawText(Rect rect, string text, TextAnchor textAnchor)
 	{
@@ -521,7 +509,6 @@ public class FLMenu : MonoBehaviour
 	}
 	public void DoHighscoreMenu()
 	{
-		FLMenu _ = this;
 		if (highscoreTable == null)
 		{
 			highscoreTable = new HighscoreTable();
@@ -536,8 +523,8 @@ public class FLMenu : MonoBehaviour
 		int i = 0;
 		foreach (ScoreLine scoreLine in highscoreTable.scores)
 		{
-			_.DrawText(userRect, scoreLine.user, TextAnchor.UpperLeft);
-			_.DrawText(scoreRect, string.Empty + scoreLine.score, TextAnchor.UpperRight);
+			DrawText(userRect, scoreLine.user, TextAnchor.UpperLeft);
+			DrawText(scoreRect, string.Empty + scoreLine.score, TextAnchor.UpperRight);
 			nextTableY += userRect.height;
 			userRect.y = scoreRect.y = nextTableY;
 			i++;
@@ -545,13 +532,12 @@ public class FLMenu : MonoBehaviour
 		if (GUI.Button(backButtonRect, CreateContent("Back")))
 		{
 			highscoreTable = null;
-			_.SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
+			SelectMenu((isMainMenu) ? MenuState.MainMenu : MenuState.IngameMenu);
 		}
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void DoIngameMenu()
 	{
-		FLMenu _ = this;
 		FLSystem system = null;
 		GUILayout.BeginVertical();
 		BeginX();
@@ -570,14 +556,14 @@ public class FLMenu : MonoBehaviour
 		if (GUILayout.Button(CreateContent("HELP")))
 		{
 			helpMenuIndex = 0;
-			_.SelectMenu(MenuState.Help);
+			SelectMenu(MenuState.Help);
 		}
 		EndX();
 		GUILayout.Space(ingameMenuSpacer);
 		BeginX();
 		if (GUILayout.Button(CreateContent("OPTIONS")))
 		{
-			_.SelectMenu(MenuState.Options);
+			SelectMenu(MenuState.Options);
 		}
 		EndX();
 		GUILayout.Space(ingameMenuSpacer);
@@ -595,7 +581,7 @@ public class FLMenu : MonoBehaviour
 		}
 		EndX();
 		GUILayout.EndVertical();
-		_.UpdateMouseOver();
+		UpdateMouseOver();
 	}
 	public void ShowStory()
 	{
@@ -622,10 +608,10 @@ public class FLMenu : MonoBehaviour
 		else
 		{
 			var frame = 13;
-			var uv1 = new Rect((frame % 4) * .25f, .75f - (frame / 4) * .25f, .25f, .25f);
+			var frameUV = new Rect((frame % 4) * .25f, .75f - (frame / 4) * .25f, .25f, .25f);
 			var sizeF = .125f * Screen.height;
 			var pixelRect = new Rect(.5f * (Screen.width - sizeF), .5f * (Screen.height - sizeF), sizeF, sizeF);
-			Graphics.DrawTexture(pixelRect, loadingTexture, uv1, 0, 0, 0, 0);
+			Graphics.DrawTexture(pixelRect, loadingTexture, frameUV, 0, 0, 0, 0);
 			pixelRect.x += .5f * sizeF;
 			pixelRect.y = .8f * Screen.height;
 			// NOTE: this is always true because of the previously existing if-condition
@@ -634,13 +620,13 @@ public class FLMenu : MonoBehaviour
 				var labelStyle = GUI.skin.GetStyle("Label");
 				var loadingLabel = "Loading...";
 				var loadingLabelPixels = labelStyle.CalcScreenSize(labelStyle.CalcSize(new GUIContent(loadingLabel)));
-				var tmp = labelStyle.normal.textColor;
+				var oldTextColor = labelStyle.normal.textColor;
 				labelStyle.normal.textColor = Color.black;
 				pixelRect.x -= .5f * loadingLabelPixels.x;
 				pixelRect.width = loadingLabelPixels.x;
 				pixelRect.height = loadingLabelPixels.y;
 				GUI.Label(pixelRect, loadingLabel);
-				labelStyle.normal.textColor = tmp;
+				labelStyle.normal.textColor = oldTextColor;
 			}
 		}
 	}
