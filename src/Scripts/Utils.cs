@@ -86,13 +86,13 @@ public class Utils : MonoBehaviour {
 		}
 	}
 
-	public static float GetAtlasDistance (Transform v1, Transform v2) {
+	public static float GetHorizontalDistance (Transform v1, Transform v2) {
 		Vector3 diff = v2.position-v1.position;
 		diff.y = 0;
 		return diff.magnitude;
 	}
 	
-	public static float GetAtlasDistance(Vector3 p1, Vector3 p2) {
+	public static float GetHorizontalDistance(Vector3 p1, Vector3 p2) {
 		Vector3 diff = p2-p1;
 		diff.y = 0;
 		return diff.magnitude;

@@ -387,8 +387,8 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
             var player = FLSystem.GetInstance().GetPlayer();
             if (player)
             {
-                // get atlas distance
-                float distance = Utils.GetAtlasDistance(player.transform, transform);
+                // get horizontal distance
+                float distance = Utils.GetHorizontalDistance(player.transform, transform);
 
                 // check attack distance
                 if (distance < attackDistance)
@@ -409,7 +409,7 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
             if (enemyType == EnemyType.Exploder)
             {
                 var flsystem = FLSystem.GetInstance();
-                var distance = Utils.GetAtlasDistance(transform.position, flsystem.GetTownhallDoorPosition());
+                var distance = Utils.GetHorizontalDistance(transform.position, flsystem.GetTownhallDoorPosition());
                 if (distance < FLSystem.exploderApproachTownhallRadius)
                     flsystem.ShowMessage(Language.MESSAGE_NME_APPROACHING, 3);
             }

@@ -112,7 +112,7 @@ public class MusicScript : MonoBehaviour
 				int attackCount = 0;
 				int messyCount = 0;
 
-				int editDistance = 80;
+				int attackDistance = 80;
 				int messyDistance = 30;
 
 				int dangerCount = 2;
@@ -124,8 +124,8 @@ public class MusicScript : MonoBehaviour
 					EnemyScript enemy = enemyObj.GetComponent<EnemyScript>();
 					if(!enemy.IsAlive()) continue;
 
-					float distance = Utils.GetAtlasDistance(enemyObj.transform, playerNode);
-					if(distance < editDistance) attackCount++;
+					float distance = Utils.GetHorizontalDistance(enemyObj.transform, playerNode);
+					if(distance < attackDistance) attackCount++;
 					if(distance < messyDistance) messyCount++;
 				}
 				switch(musicMode) {

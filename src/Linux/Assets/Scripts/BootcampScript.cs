@@ -107,7 +107,7 @@ public class BootcampScript : MonoBehaviour {
 			complete = tutorialMessage.IsFadingOut();
 		} else if (tutorialType == APPROACH_TENT) {
 			Transform tentTransform = FLHUD.GetInstance().tentTransform;
-			complete = (!tentTransform || Utils.GetAtlasDistance(FLSystem.GetInstance().GetPlayer().transform, tentTransform) < 30.0f);
+			complete = (!tentTransform || Utils.GetHorizontalDistance(FLSystem.GetInstance().GetPlayer().transform, tentTransform) < 30.0f);
 		} else if (tutorialType == USE_TENT) {
 			TentScript tent = FLHUD.GetInstance().GetTentScript();
 			complete = (!tent || !tent.CanUse());
