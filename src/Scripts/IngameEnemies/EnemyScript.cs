@@ -45,7 +45,7 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
 
     private static string[] enemyScreams = {"EScreamHitA", "EScreamHitB", "EScreamHitC", "EScreamHitD"};
     private static string[] enemyDieScreams = {"EScreamDieA", "EScreamDieB", "EScreamDieC", "EScreamDieD"};
-    private static float fouroverPi = 4.0f / Mathf.PI;
+    private static float fourOverPi = 4.0f / Mathf.PI;
     private static Vector3 characterOffset = new Vector3(0, 2, 0);
     private static Vector3 aimOffset = new Vector3(0, 2, 0);
 
@@ -219,28 +219,28 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
         {
             case EnemyType.AK47:
                 weapon = new AutomaticWeapon(
-                    "AK47", true, 0.16f, 0.8f, // anim, anim2 speed
-                    0, 0, 30, 30, FLSystem.enemyDamageAK47, // ammo, base on, capacity, dmg
-                    0, 0, 0, 0); // anim counts
+                    "AK47", true, 0.16f, 0.8f, // fire time, reload time
+                    0, 0, 30, 30, FLSystem.enemyDamageAK47, // ammo, max ammo, clip ammo, clip size, damage
+                    0, 0, 0, 0); // headshot damage, buckets, headshot buckets, error per shot
                 break;
             case EnemyType.RPG:
                 weapon = new Weapon(
-                    "RPG", true, 1, 2, // anim, anim2 speed
-                    0, 0, 9000, 9000, FLSystem.enemyDamageRPG, // ammo, base on, capacity, dmg
-                    0, 0, 0, 0); // anim counts
+                    "RPG", true, 1, 2, // fire time, reload time
+                    0, 0, 9000, 9000, FLSystem.enemyDamageRPG, // ammo, max ammo, clip ammo, clip size, damage
+                    0, 0, 0, 0); // headshot damage, buckets, headshot buckets, error per shot
                 break;
             case EnemyType.Exploder:
                 weapon = new Weapon(
-                    "Pistol", true, 0.5f, 0.8f, // anim, anim2 speed
-                    0, 0, 8, 8, FLSystem.enemyDamagePistol, // ammo, base on, capacity, dmg
-                    0, 0, 0, 0); // anim counts
+                    "Pistol", true, 0.5f, 0.8f, // fire time, reload time
+                    0, 0, 8, 8, FLSystem.enemyDamagePistol, // ammo, max ammo, clip ammo, clip size, damage
+                    0, 0, 0, 0); // headshot damage, buckets, headshot buckets, error per shot
                 break;
             default:
                 throw new System.Exception("Unknown enemy weapon type");
         }
 
         // get root to assign transforms
-        Transform armatureRoot = modelNode.Find("PlayerArmature").transform;
+        Transform armatureRoot = modelNode.Find("PlayerArmature");
         weapon.InitTransforms(transform, armatureRoot);
 
         if (enemyType == EnemyType.AK47)
@@ -251,7 +251,7 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
         animator.SetCurrentWeapon(weapon);
 
         // ignore collision with closed door
-        Collider townhallDoor = (Collider)GameObject.FindWithTag("TownhallDoor").collider;
+        Collider townhallDoor = GameObject.FindWithTag("TownhallDoor").collider;
         if (!townhallDoor) throw new System.Exception("Door collider not found!");
         CharacterController characterController = (CharacterController)GetComponent(typeof(CharacterController));
         Physics.IgnoreCollision(characterController, townhallDoor, true);
@@ -325,12 +325,12 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
                             {
                                 var playerController = FLSystem.GetInstance().GetPlayerController();
                                 playerController.ApplyDamage(tracerHit.point, weapon.GetBulletDamage());
-                                var cameraLocalPos = playerController.transform.InverseTransformPoint(transform.position);
-                                cameraLocalPos.y = 0;
-                                cameraLocalPos = cameraLocalPos.normalized;
-                                int dir2 = 2 - Mathf.RoundToInt(fouroverPi * Mathf.Atan2(cameraLocalPos.z, cameraLocalPos.x));
-                                if (dir2 < 0) dir2 += 8;
-                                FLHUD.GetInstance().EnableHit(dir2);
+                                var enemyLocalPos = playerController.transform.InverseTransformPoint(transform.position);
+                                enemyLocalPos.y = 0;
+                                enemyLocalPos = enemyLocalPos.normalized;
+                                int hitDirection = 2 - Mathf.RoundToInt(fourOverPi * Mathf.Atan2(enemyLocalPos.z, enemyLocalPos.x));
+                                if (hitDirection < 0) hitDirection += 8;
+                                FLHUD.GetInstance().EnableHit(hitDirection);
                             }
                             else if (tracerHit.collider.tag == "TownhallDoor")
                                 FLSystem.GetInstance().HitDoor(weapon.GetBulletDamage());
@@ -366,7 +366,7 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
 
     private void SetAim(Vector3 vec)
     {
-        var eulerAngle = Quaternion.LookRotation(vec).eulerAngles.x * -1;
+        var eulerAngle = -Quaternion.LookRotation(vec).eulerAngles.x;
         animator.SetAimRotation(eulerAngle);
     }
 
@@ -375,8 +375,8 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
         var forward = transform.forward;
         forward = new Vector3(forward.x, 0, forward.z);
         var toPlayer = FLSystem.GetInstance().GetPlayerPosition() - transform.position;
-        var toPlayer2 = new Vector3(toPlayer.x, 0, toPlayer.z);
-        var dot = Vector3.Dot(forward.normalized, toPlayer2.normalized);
+        var toPlayerFlat = new Vector3(toPlayer.x, 0, toPlayer.z);
+        var dot = Vector3.Dot(forward.normalized, toPlayerFlat.normalized);
         if (dot > FLSystem.enemyPlayerMinimumDot) alerted = true;
     }
 
@@ -458,9 +458,9 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
     public void UpdateMove()
     {
         // get gravity
-        var moveSpeed = 0.0f;
+        var fallSpeed = 0.0f;
         if (!IsGrounded())
-            moveSpeed += Physics.gravity.y;
+            fallSpeed += Physics.gravity.y;
 
         // if we are dead, stop here.
         var characterController = (CharacterController)GetComponent(typeof(CharacterController));
@@ -468,13 +468,11 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
 
         // walk
         var direction = new Vector3(walkDirection.x, 0, walkDirection.y);
-        var myTransform = base.transform;
         Vector3 speed = direction * walkSpeed * runSpeed;
-        speed.y += moveSpeed;
+        speed.y += fallSpeed;
         collisionFlags = characterController.Move(speed * Time.deltaTime);
         Quaternion targetRotation = Quaternion.FromToRotation(Vector3.forward, direction);
-        var ownRotation = myTransform.rotation;
-        myTransform.rotation = Quaternion.Slerp(ownRotation, targetRotation, 0.05f);
+        transform.rotation = Quaternion.Slerp(transform.rotation, targetRotation, 0.05f);
     }
 
     public void Explode()
@@ -488,7 +486,7 @@ public enum EnemyState { PATHEVAL=0, ATTACK=1, SHOOTDOOR=2, DYING=3, DEAD=4 };
     {
         weapon.SetShowWeapon(false);
         Destroy(GetComponent(typeof(CharacterController)));
-        FadeOutAndDestroy((Texture)skinnedMeshRenderer.material.mainTexture);
+        FadeOutAndDestroy(skinnedMeshRenderer.material.mainTexture);
     }
 
     public void Update()
