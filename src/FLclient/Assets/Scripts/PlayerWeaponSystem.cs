@@ -86,11 +86,11 @@ public class PlayerWeaponSystem : MonoBehaviour {
 	}
 	
 	public void Start() {
-		Transform weaponTransform = transform.Find("PlayerCharacterFBX/PlayerArmature").transform;
+		Transform armature = transform.Find("PlayerCharacterFBX/PlayerArmature");
 		
 		for (int i = 0; i < weapons.Length; i++) {
 			Weapon weapon = weapons[i];
-			weapon.InitTransforms(transform, weaponTransform);
+			weapon.InitTransforms(transform, armature);
 			
 			if (i == currentWeapon)
 				weapon.SetShowWeapon(true);

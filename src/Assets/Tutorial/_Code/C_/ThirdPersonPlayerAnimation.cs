@@ -81,16 +81,16 @@ public class ThirdPersonPlayerAnimation
 		
 		int layerId = 1;
 		
-		string name2;
+		string stateName;
 		UnityEngine.AnimationState state;
 		
 		foreach(string weaponName in weaponNames){
 			state = null;
 			foreach (string s in new string[]{"_Stand", "_RunForward", "_RunBackward", "_StrafeLeft", "_StrafeRight"}){
-				name2 = weaponName + s;
-				state = animationRoot[name2];
+				stateName = weaponName + s;
+				state = animationRoot[stateName];
 				if (!state)
-					throw new System.Exception("Animation name: " + name2 + " not found!");
+					throw new System.Exception("Animation name: " + stateName + " not found!");
 					
 				if (state) 
 				{
@@ -100,8 +100,8 @@ public class ThirdPersonPlayerAnimation
 			}
 
 			foreach (string s in new string[]{"_Jump", "_Land", "_TurnLeft", "_TurnRight"}){
-				name2 = weaponName + s;
-				state = animationRoot[name2];
+				stateName = weaponName + s;
+				state = animationRoot[stateName];
 
 				if (state)
 				{
@@ -111,10 +111,10 @@ public class ThirdPersonPlayerAnimation
 			}
 			
 			//additive shoot
-			name2 = weaponName + "_Shoot";
-			state = animationRoot[name2];
+			stateName = weaponName + "_Shoot";
+			state = animationRoot[stateName];
 			if (!state)
-				throw new System.Exception("Animation Name: " + name2 + " not found!");
+				throw new System.Exception("Animation Name: " + stateName + " not found!");
 
 			state.layer = 3;
 			state.wrapMode = UnityEngine.WrapMode.Once;
@@ -122,8 +122,8 @@ public class ThirdPersonPlayerAnimation
 			state.AddMixingTransform(spineNode);
 			
 			//additive reload
-			name2 = weaponName + "_Reload";
-			state = animationRoot[name2];
+			stateName = weaponName + "_Reload";
+			state = animationRoot[stateName];
 			if (state){
 				state.layer = 4;
 				state.wrapMode = UnityEngine.WrapMode.Once;
@@ -191,10 +191,10 @@ public class ThirdPersonPlayerAnimation
 
 	public bool SetMode (int mode, bool force)
 	{
-		bool asChanged = mode != currentBlendAnimationPrio;
+		bool hasChanged = mode != currentBlendAnimationPrio;
 		if (force || mode > currentBlendAnimationPrio)
 			currentBlendAnimationPrio = mode;
-		return asChanged;
+		return hasChanged;
 	}
 
 	private void StopBlend ()
@@ -352,8 +352,7 @@ public class ThirdPersonPlayerAnimation
 
 	public void UpdateAnimationInfo ()
 	{
-		string info = null;
-		info = "speed: " 
+		string info = "speed: " 
 			+ normSpeed + " blend(" + currentBlendAnimationPrio + "): "
 			+ currentBlendAnimation + " add(" + currentAdditiveAnimationPrio + "): "
 			+ currentAdditiveAnimation 

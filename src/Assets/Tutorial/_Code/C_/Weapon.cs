@@ -58,8 +58,7 @@ public class Weapon {
 
 	public virtual void InitTransforms (UnityEngine.Transform transform, UnityEngine.Transform armature)
 	{
-		string attachNodeName = null;
-		attachNodeName = name+"AttachNode";
+		string attachNodeName = name+"AttachNode";
 		UnityEngine.Transform attachNode = armature.Find(attachNodeName);
 		if (!attachNode) 
 			throw new System.Exception("Couldn't find attachnode: "+attachNodeName+"!");
@@ -67,8 +66,7 @@ public class Weapon {
 		if (!hand) 
 			throw new System.Exception("Couldn't find right hand!");
 		
-		string weaponNodeName = null;
-		weaponNodeName = name+"_FBX/"+name;
+		string weaponNodeName = name+"_FBX/"+name;
 		
 		weaponNode = Utils.localFind(transform, weaponNodeName);
 		if (!weaponNode) 

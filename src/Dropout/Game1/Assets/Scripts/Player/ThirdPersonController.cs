@@ -229,8 +229,7 @@ public class ThirdPersonController : MonoBehaviour
         WeaponState weaponState = weapon.Update();
         if(weaponState == WeaponState.SHOOT)
         {
-            RaycastHit hitInfo = new RaycastHit();
-            hitInfo = GetTarget();
+            RaycastHit hitInfo = GetTarget();
 
             animator.Shoot();
             errorAccum = Mathf.Min( FLSystem.maxErrorAccum, errorAccum + weapon.errorPerShot );
@@ -285,10 +284,10 @@ public class ThirdPersonController : MonoBehaviour
 
                     if(enemy.IsAlive())
                     {
-                        ScoreEvent scoreEvent = new ScoreEvent();
+                        ScoreEvent scoreEvent;
                         if(enemy.IsHeadShot( hitInfo.point ))
                         {
-                            enemy.ApplyDamage( hitInfo.point, (int)weapon.GetHeadshotDamage() );
+                            enemy.ApplyDamage( hitInfo.point, weapon.GetHeadshotDamage() );
                             // Kill? check for headshot
                             if(enemy.IsAlive())
                                 scoreEvent = ScoreEvent.NONE;
@@ -302,7 +301,7 @@ public class ThirdPersonController : MonoBehaviour
                         }
                         else
                         {
-                            enemy.ApplyDamage( hitInfo.point, (int)weapon.GetBulletDamage() );
+                            enemy.ApplyDamage( hitInfo.point, weapon.GetBulletDamage() );
                             scoreEvent = enemy.IsAlive() ? ScoreEvent.NONE : ScoreEvent.BODY;
 
                             ScoreSystem.GetInstance().AddEvent( scoreEvent, weapon.bucketScore );
@@ -311,8 +310,8 @@ public class ThirdPersonController : MonoBehaviour
                 }
                 else
                 {
-                    Vector3 posWS = (playerCamera.transform.position - hitInfo.point ).normalized;
-                    FLSystem.GetInstance().HandleDamage( hitInfo.collider.gameObject, (int)weapon.GetBulletDamage(), FLSystem.DMG_BULLET, posWS );
+                    Vector3 direction = (playerCamera.transform.position - hitInfo.point ).normalized;
+                    FLSystem.GetInstance().HandleDamage( hitInfo.collider.gameObject, weapon.GetBulletDamage(), FLSystem.DMG_BULLET, direction );
                 }
             }
         }
@@ -417,14 +416,14 @@ public class ThirdPersonController : MonoBehaviour
         float factor = Mathf.Min( 1, dir.magnitude );
 		moveSpeed = factor * (!zoomedCamera ? normalRunSpeed : zoomedRunSpeed);
 
-        Vector2 foo = new Vector2( h, v );
-        float magn = foo.magnitude;
-        if(magn > 0)
+        Vector2 localDirection = new Vector2( h, v );
+        float magnitude = localDirection.magnitude;
+        if(magnitude > 0)
         {
-            foo /= magn;
+            localDirection /= magnitude;
         }
 
-        animator.SetLocalDirection( foo );
+        animator.SetLocalDirection( localDirection );
         animator.SetSpeed( factor );
     }
 
