@@ -47,7 +47,7 @@ public class FLSystem : MonoBehaviour {
 	public static float exploderCivilianKills = -1;
 	public static float exploderApproachTownhallRadius = 50;
 	public static bool allowWeaponSwitch = true;
-	public static float playerGravity = 20 * -1;
+	public static float playerGravity = -20;
 	public static float playerJumpSpeed = 8;
 
 	public static bool endSequenceMode = false;
@@ -168,7 +168,7 @@ public class FLSystem : MonoBehaviour {
 			throw new Exception("explodeRPG not assigned");
 		
 		if (!explodeMinefield)		
-			throw new Exception("explodeRPG not assigned");	
+			throw new Exception("explodeMinefield not assigned");	
 		
 		if(!enemyPrefabAK47)		
 			throw new Exception("enemyPrefabAK47 not assigned");
@@ -393,9 +393,7 @@ public class FLSystem : MonoBehaviour {
 	}
 	
 	public void EmitShell(Transform transform) {
-		ParticleEmitter emitter = null;
-
-		emitter = GameObject.Find("/System/ShellEmitter").particleEmitter;
+		ParticleEmitter emitter = GameObject.Find("/System/ShellEmitter").particleEmitter;
 		
 		emitter.transform.position = transform.position;
 		emitter.transform.rotation = transform.rotation;
@@ -614,9 +612,9 @@ public class FLSystem : MonoBehaviour {
 		if(endSequenceMode == false) {
 			endSequenceMode = true;
 			
-			var fpsScript = GetPlayerController();
-			fpsScript.SetControllable(false);
-			fpsScript.SetInvincible(true);
+			var playerController = GetPlayerController();
+			playerController.SetControllable(false);
+			playerController.SetInvincible(true);
 			
 			Sounds.PlayerStopIfLooped();
 			
@@ -634,9 +632,9 @@ public class FLSystem : MonoBehaviour {
 			}
 			else {
 				Time.timeScale = 0.1f;
-				MusicScript.GetInstance().SetMode(MusicMode.LOSE, 0.0f * 1 * Time.timeScale);
+				MusicScript.GetInstance().SetMode(MusicMode.LOSE, 0.0f);
 			
-				FLHUD.GetInstance().SetEndTexture((!fpsScript.IsAlive()) ? 
+				FLHUD.GetInstance().SetEndTexture((!playerController.IsAlive()) ? 
 					FLHUD.ET_LOSE_PLAYER_DEAD : FLHUD.ET_LOSE_CIVILIANS_DEAD);
 				
 				StartCoroutine(StartLoseSequence());
@@ -704,15 +702,15 @@ public class FLSystem : MonoBehaviour {
 			Instantiate(bloodBlastPrefab, targetPos, Quaternion.LookRotation(Vector3.forward));
 		}
 		
-		FLHUD fpsIngameGUIScript = FLHUD.GetInstance();
+		FLHUD hud = FLHUD.GetInstance();
 		
 		if(townHallState == 5) {
 			civiliansLeft = Mathf.Max(civiliansLeft - exploderCivilianKills, 0);
-			fpsIngameGUIScript.SetCiviliansLeft(civiliansLeft);
+			hud.SetCiviliansLeft(civiliansLeft);
 		}
 		else {
 			townHallState++;
-			fpsIngameGUIScript.SetEntranceState(townHallState);
+			hud.SetEntranceState(townHallState);
 			
 			// disable tent repairs when last door is broken down
 			if(townHallState == 5) {

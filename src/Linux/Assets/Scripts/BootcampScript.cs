@@ -61,8 +61,8 @@ public class BootcampScript : MonoBehaviour {
 	}
 
 	private static Weapon GetPistol() {
-		ThirdPersonController weapon = FLSystem.GetInstance().GetPlayerController();
-		return weapon.SwitchToWeapon(Weapons.PISTOL);
+		ThirdPersonController controller = FLSystem.GetInstance().GetPlayerController();
+		return controller.SwitchToWeapon(Weapons.PISTOL);
 	}
 
 	public void Update() {
@@ -71,7 +71,6 @@ public class BootcampScript : MonoBehaviour {
 			
 		object[] tutorialDef = tutorialDefinitions[tutorialIndex];
 		int tutorialType = (int)tutorialDef[0];
-		object tutorialMessageText = tutorialDef[1];
 		
 		bool complete = false;
 		if (tutorialType == USE_WASD) {
