@@ -525,11 +525,11 @@ public class HighscoreTable{
 	void FillScoreTable(){
 		int SCORE_COUNT=10;//how many scores are saved//
 		for(int i=0; i<SCORE_COUNT; i++){
-			string nameX=""+PlayerPrefs.GetString("Name"+i, "Error");
-			int scoreX=PlayerPrefs.GetInt("Score"+i, -1);
+			string name=""+PlayerPrefs.GetString("Name"+i, "Error");
+			int score=PlayerPrefs.GetInt("Score"+i, -1);
 			
 			//extend scores list type dynamically//
-			scores.Add(new ScoreLine(nameX, scoreX));
+			scores.Add(new ScoreLine(name, score));
 		}
 	}
 	
@@ -538,9 +538,9 @@ public class HighscoreTable{
 		bool validTable=true;
 		int SCORE_COUNT=10;//how many scores are saved//
 		for(int i=0; i<SCORE_COUNT; i++){
-			string nameX=PlayerPrefs.GetString("Name"+i, null);
-			int scoreX=PlayerPrefs.GetInt("Score"+i, -1);
-			if(nameX==null || scoreX==-1){
+			string name=PlayerPrefs.GetString("Name"+i, null);
+			int score=PlayerPrefs.GetInt("Score"+i, -1);
+			if(name==null || score==-1){
 				validTable=false;
 			}
 		}

@@ -52,8 +52,7 @@ public class PathEvaluator {
 
 						if (waveNode.nodeType == BehaviourType.GOTO) {
 							if (nodeState.loopCounter < waveNode.data2) {
-								int i = waveNode.data - 1;
-								currentNode = i;
+								currentNode = waveNode.data - 1;
 								nodeState.loopCounter++;
 							} else {
 								currentNode++;

@@ -14,9 +14,9 @@ public class WaveNode : MonoBehaviour {
 	// (goto) looping param
 	public int data2 = 0;
 
-	public bool UpdateNode (EnemyScript nme, NodeState nodeState) {
+	public bool UpdateNode (EnemyScript enemy, NodeState nodeState) {
 		if (nodeType == BehaviourType.WAIT) {
-			nme.SetWalkSpeed(0);
+			enemy.SetWalkSpeed(0);
 			nodeState.timer += Time.deltaTime;
 			return nodeState.timer>data;
 		}

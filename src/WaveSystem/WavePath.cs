@@ -16,7 +16,7 @@ public class WavePath : MonoBehaviour {
 	}
 
 	public void Awake () {
-		System.Collections.Generic.List<UnityEngine.GameObject> list = new System.Collections.Generic.List<UnityEngine.GameObject>();
+		List<GameObject> list = new List<GameObject>();
 		foreach (Transform child in transform) {
 			list.Add(child.gameObject);
 		}

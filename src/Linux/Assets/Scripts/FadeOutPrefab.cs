@@ -23,8 +23,7 @@ public class FadeOutPrefab : MonoBehaviour {
 
 				foreach (Component c in children) {
 					Color color = c.renderer.material.color;
-					float transparency2 = transparency;
-					color.a = transparency2;
+					color.a = transparency;
 					c.renderer.material.color = color;
 				}
 			}
