@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The Game level's town jobs (J14-J18, J20, J21). Aims are mouse amounts for the map in host/GameLevel.cs:
+// The Game level's town jobs. Aims are mouse amounts for the map in host/GameLevel.cs:
 // 3.9 degrees a unit (1.95 zoomed); the player starts at (0,0,0) facing north.
 public class TownTests
 {
