@@ -45,8 +45,8 @@ public class CameraScript : MonoBehaviour {
 				transform.Rotate(transformVector, Time.deltaTime * transformSpeed);
 				break;
 			case CameraAction.MoveToTransformVector:
-				Vector3 dir2 = transformVector - transform.position; 
-				transform.Translate(dir2.normalized * Time.deltaTime*transformSpeed, Space.World);
+				Vector3 toTransformVector = transformVector - transform.position; 
+				transform.Translate(toTransformVector.normalized * Time.deltaTime*transformSpeed, Space.World);
 				break;
 			}
 		} else {
