@@ -74,11 +74,11 @@ public class PlayerWeaponSystem : MonoBehaviour {
 	
 	public void InitWeapons() {
 		weapons = new Weapon[] {
-			new Weapon(weaponNames[0], true, 0.5f, 2, 0, 0, 7, 7, FLSystem.playerDamagePistol, FLSystem.playerDamagePistolHeadshot, FLSystem.playerBucketsPistolHit, FLSystem.playerBucketsPistolHitHeadshot, FLSystem.playerPistolErrorPerShot),
-			new AutomaticWeapon(weaponNames[1], true, 0.3f, 2, 300, 400, 16, 16, FLSystem.playerDamageFamas, FLSystem.playerDamageFamasHeadshot, FLSystem.playerBucketsPistolHit, FLSystem.playerBucketsPistolHitHeadshot, FLSystem.playerFamasErrorPerShot),
-			new RPG(weaponNames[2], true, 1, 2, 0, 4, 4, 4, FLSystem.playerDamageRPG, 0 /* headshot not used */, FLSystem.playerBucketsRPGMaximum, 0, 0f),
-			new Radio(weaponNames[3], true, 1, 2, 0, 1, 1, 1, FLSystem.playerDamageRadio, 0 /* headshot not used */, FLSystem.playerBucketsRadioMaximum, 0, 0f),
-			new Minigun(weaponNames[4], false, 0.064f, 2, 0, 250, 250, 250, FLSystem.playerDamageMinigun, FLSystem.playerDamageMinigunHeadshot, FLSystem.playerBucketsMinigunHit, FLSystem.playerBucketsMinigunHitHeadshot, FLSystem.playerMinigunErrorPerShot)
+			new Weapon(weaponNames[Weapons.PISTOL], true, 0.5f, 2, 0, 0, 7, 7, FLSystem.playerDamagePistol, FLSystem.playerDamagePistolHeadshot, FLSystem.playerBucketsPistolHit, FLSystem.playerBucketsPistolHitHeadshot, FLSystem.playerPistolErrorPerShot),
+			new AutomaticWeapon(weaponNames[Weapons.FAMAS], true, 0.3f, 2, 300, 400, 16, 16, FLSystem.playerDamageFamas, FLSystem.playerDamageFamasHeadshot, FLSystem.playerBucketsPistolHit, FLSystem.playerBucketsPistolHitHeadshot, FLSystem.playerFamasErrorPerShot),
+			new RPG(weaponNames[Weapons.RPG], true, 1, 2, 0, 4, 4, 4, FLSystem.playerDamageRPG, 0 /* headshot not used */, FLSystem.playerBucketsRPGMaximum, 0, 0f),
+			new Radio(weaponNames[Weapons.RADIO], true, 1, 2, 0, 1, 1, 1, FLSystem.playerDamageRadio, 0 /* headshot not used */, FLSystem.playerBucketsRadioMaximum, 0, 0f),
+			new Minigun(weaponNames[Weapons.MINIGUN], false, 0.064f, 2, 0, 250, 250, 250, FLSystem.playerDamageMinigun, FLSystem.playerDamageMinigunHeadshot, FLSystem.playerBucketsMinigunHit, FLSystem.playerBucketsMinigunHitHeadshot, FLSystem.playerMinigunErrorPerShot)
 		};
 		
 		if (FLSystem.playerDamagePistol == -1)
@@ -110,10 +110,10 @@ public class PlayerWeaponSystem : MonoBehaviour {
 
 		Animation animation = transform.Find("PlayerCharacterFBX").animation;
 		
-		Weapon pistol = weapons[0];
+		Weapon pistol = weapons[Weapons.PISTOL];
 		pistol.reloadtime = animation["Pistol_Reload"].length;
 		
-		Weapon famas = weapons[1];
+		Weapon famas = weapons[Weapons.FAMAS];
 		famas.reloadtime = animation["Famas_Reload"].length;
 		famas.firetime = animation["Famas_Shoot"].length;
 	}
